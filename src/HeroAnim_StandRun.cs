@@ -1,0 +1,12 @@
+using UnityEngine;
+
+/// <summary>
+/// State behaviour with an empty exit override.
+/// </summary>
+public class HeroAnim_StandRun : StateMachineBehaviour {
+
+	public override void OnStateExit(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
+	{
+		
+	}
+}
