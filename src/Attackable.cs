@@ -1,5 +1,4 @@
 using UnityEngine;
-using ASL.GridSystem.LevelMechanic; using ASL.GridSystem; using ASL;
 using DG.Tweening;
 
 /// <summary>

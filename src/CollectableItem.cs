@@ -1,6 +1,5 @@
 using UnityEngine;
 using DG.Tweening;
-using ASL.GridSystem; using ASL;
 using PELTARO;
 
 public class CollectableItem : MonoBehaviour, ILevelItem {

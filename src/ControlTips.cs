@@ -1,6 +1,5 @@
 using UnityEngine;
 using DG.Tweening;
-using TouchScript.Hit;
 using PELTARO;
 
 /// <summary>

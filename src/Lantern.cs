@@ -1,8 +1,6 @@
 using UnityEngine;
 using System.Collections;
-using ASL.GridSystem.LevelMechanic; using ASL.GridSystem; using ASL;
 using PELTARO;
-using ASL.TiledSystem;
 using DG.Tweening;
 using UnityEngine.U2D;
 

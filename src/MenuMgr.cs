@@ -8,6 +8,7 @@ using PELTARO;
 /// </summary>
 public class MenuMgr : SingletonMonoBehaviourClass<MenuMgr>
 {
+    public static MenuMgr Instance { get { return instance; } }
     [HideInInspector]
     public MenuController dialogController;
     [HideInInspector]

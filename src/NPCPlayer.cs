@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 using MonsterLove.StateMachine;
+using StateMachineBehaviour = MonsterLove.StateMachine.StateMachineBehaviour;
 using UnityEngine.UI;
 using DG.Tweening;
 using UnityEngine.Events;

@@ -4,6 +4,7 @@ using DG.Tweening;
 using Spine;
 
 using MonsterLove.StateMachine;
+using StateMachineBehaviour = MonsterLove.StateMachine.StateMachineBehaviour;
 
 /// <summary>
 /// Hero controller driven by the MonsterLove state machine. Methods named state_Enter, state_Update

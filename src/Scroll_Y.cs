@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using PELTARO;
-using CnControls;
 using UnityEngine;
 
 [System.Serializable]

@@ -231,7 +231,7 @@ public class SoundMgr: MonoBehaviour
     }
 
     //播放SFX
-    public void PlaySfx(string name, float volume, bool loop, float waitTime = 0, float fadeinTime = 0)
+    public void PlaySfx(string name, float volume = 1f, bool loop = false, float waitTime = 0, float fadeinTime = 0)
     {
         // Unlike music, there is no playing flag, so repeated calls stack or restart. An unknown
         // name is dropped silently once the wait ends.

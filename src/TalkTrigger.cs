@@ -1,5 +1,4 @@
 using UnityEngine;
-using ASL.GridSystem; using ASL;
 using PELTARO;
 
 

@@ -3,8 +3,6 @@ using System;
 
 using UnityEngine;
 using UnityEngine.UI;
-using ASL.GridSystem;
-using ASL;
 using DG.Tweening;
 
 /// <summary>

@@ -1,8 +1,6 @@
 using UnityEngine;
 using DG.Tweening;
 using UnityEngine.Events;
-using ASL.GridSystem; using ASL;
-using ASL.GridSystem.LevelMechanic;
 
 public class TriggerableEvent : MonoBehaviour, IDoorTriggerable {
 	public UnityEvent events;

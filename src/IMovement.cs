@@ -1,0 +1,5 @@
+/// <summary>
+/// A movement a Movement component holds.
+/// </summary>
+public interface IMovement {
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// What a Shooter fires.
+/// </summary>
+public interface Shootable {
+	void Shoot();
+}

@@ -1,0 +1,3 @@
+// Stand-in for the inspector's ReadOnly attribute: a marker only.
+public class ReadOnlyAttribute : System.Attribute {
+}
