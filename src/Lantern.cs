@@ -2,7 +2,6 @@ using UnityEngine;
 using System.Collections;
 using PELTARO;
 using DG.Tweening;
-using UnityEngine.U2D;
 
 public class Lantern : Attackable, IBlowable, IArearTriggerable, ILevelItem {
     public Animator lightAnimator1;

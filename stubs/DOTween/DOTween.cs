@@ -195,7 +195,7 @@ namespace DG.Tweening {
 					float len = at[i] - at[i - 1];
 					t.position = len > 0 ? p[i - 1] + (p[i] - p[i - 1]) * ((s - at[i - 1]) / len) : p[i];
 				};
-			}).SetEase(Ease.Linear);
+			});
 		}
 
 		// vibrato * duration swings in the xy plane, each within randomness degrees of the reverse of the last,

@@ -62,6 +62,25 @@ namespace UnityEngine {
 			}
 		}
 
+		// Unity's serializer leaves no script field of a serialized type null: strings are empty,
+		// arrays and lists empty, serializable classes made.
+		internal static void Defaults(object target, int depth = 0) {
+			if (depth > 3) return;
+			for (Type t = target.GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType) {
+				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)) {
+					Type ft = f.FieldType;
+					if (f.GetValue(target) != null || f.IsInitOnly || f.IsNotSerialized || (!f.IsPublic && !f.IsDefined(typeof(SerializeField))) || !Serialized(ft) || typeof(Object).IsAssignableFrom(ft)) continue;
+					if (ft == typeof(string)) f.SetValue(target, "");
+					else if (ft.IsArray) f.SetValue(target, Array.CreateInstance(ft.GetElementType(), 0));
+					else if (!ft.IsValueType && ft.GetConstructor(Type.EmptyTypes) != null) {
+						object value = Activator.CreateInstance(ft);
+						if (!(value is IList)) Defaults(value, depth + 1);
+						f.SetValue(target, value);
+					}
+				}
+			}
+		}
+
 		static bool Serialized(Type t) {
 			if (t.IsPrimitive || t.IsEnum || t == typeof(string) || typeof(Object).IsAssignableFrom(t)) return true;
 			if (t.IsArray) return Serialized(t.GetElementType());

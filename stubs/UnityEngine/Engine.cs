@@ -123,6 +123,7 @@ namespace UnityEngine {
 
 		internal static void Added(Component c) {
 			if (!(c is MonoBehaviour mb)) return;
+			if (!mb.awoken) Cloner.Defaults(mb);
 			behaviours.Add(mb);
 			if (!mb.gameObject.activeInHierarchy) return;
 			if (loading > 0) pendingAwake.Add(mb);

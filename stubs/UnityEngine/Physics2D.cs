@@ -64,13 +64,13 @@ namespace UnityEngine {
 		static void SendTriggers() {
 			var now = new HashSet<(Collider2D, Collider2D)>();
 			List<Collider2D> live = Live();
+			Shape2D[] shapes = live.Select(c => c.Shape()).ToArray();
+			Rigidbody2D[] bodies = live.Select(c => c.GetComponentInParent<Rigidbody2D>()).ToArray();
 			for (int i = 0; i < live.Count; i++) {
 				for (int j = i + 1; j < live.Count; j++) {
 					Collider2D a = live[i], b = live[j];
-					if (!a.isTrigger && !b.isTrigger || !a.isActiveAndEnabled || !b.isActiveAndEnabled) continue;
-					if (a.GetComponentInParent<Rigidbody2D>() == b.GetComponentInParent<Rigidbody2D>()) continue;
-					Shape2D sa = a.Shape(), sb = b.Shape();
-					if (sa == null || sb == null || !Physics2D.Overlap(sa, sb)) continue;
+					if (!a.isTrigger && !b.isTrigger || bodies[i] == bodies[j] || shapes[i] == null || shapes[j] == null) continue;
+					if (!a.isActiveAndEnabled || !b.isActiveAndEnabled || !Physics2D.Overlap(shapes[i], shapes[j])) continue;
 					now.Add((a, b));
 					string message = pairs.Contains((a, b)) ? "OnTriggerStay2D" : "OnTriggerEnter2D";
 					a.gameObject.SendMessage(message, b, SendMessageOptions.DontRequireReceiver);
@@ -107,7 +107,7 @@ namespace UnityEngine {
 
 	public class PolygonCollider2D : Collider2D {
 		public Vector2[] points = new Vector2[0];
-		public int pathCount { get; set; } = 1;
+		public int pathCount = 1;
 
 		internal override Shape2D Shape() {
 			if (points.Length == 0) return null;
