@@ -97,7 +97,7 @@ public static class GameScene {
 
 	// A section's resource root, inactive until the section is entered: the four camera borders and
 	// the scroller anchor.
-	static Transform Section(GameSection section, float anchorX, float anchorY, float left, float right, float down, float up) {
+	public static Transform Section(GameSection section, float anchorX, float anchorY, float left, float right, float down, float up) {
 		GameObject node = Go("resources", section.transform);
 		node.SetActive(false);
 		section.resourceNode = node;
@@ -207,7 +207,7 @@ public static class GameScene {
 	// states: "name length [loop|-] [tag|-] [endEvent|-] [behaviour]" joined by '|', the first one the
 	// default; triggers: "[from/]trigger>to" (from any state without from); exits at clip end:
 	// "from>to"; both joined by spaces.
-	static RuntimeAnimatorController Controller(string name, string states, string triggers, string exits) {
+	public static RuntimeAnimatorController Controller(string name, string states, string triggers, string exits) {
 		RuntimeAnimatorController c = new RuntimeAnimatorController { name = name };
 		foreach (string s in states.Split('|')) {
 			string[] p = (s + " - - - -").Split(' ');
@@ -243,13 +243,15 @@ public static class GameScene {
 	}
 
 	static void BuildSound() {
-		string[] steps = Enumerable.Range(1, 8).Select(i => "StepOnWood0" + i).Concat(Enumerable.Range(1, 6).Select(i => "LanternFire0" + i)).ToArray();
+		string[] numbered = Enumerable.Range(1, 8).Select(i => "StepOnWood0" + i).Concat(Enumerable.Range(1, 6).Select(i => "LanternFire0" + i)).ToArray();
 		sound = Add<SoundMgr>("SoundMgr");
 		sound.bgms = Clips(120, "title", "forest").Concat(Clips(30, "EnvironmentWind", "Leaves", "GentleWind", "FastWind", "instruments", "gearSound1", "gearSound2")).ToArray();
 		sound.sfxs = Clips(0.5f, "GetUp", "PawnJump", "PawnDown", "checkPoint", "Die", "GoOutDream", "UIMove", "TextChange",
-			"FatBoyFootStep", "FatBoyPawnDown", "FatBoyJumpLantern", "FatBoyJumpFloor").Concat(Clips(0.3f, steps)).ToArray();
+			"FatBoyFootStep", "FatBoyPawnDown", "FatBoyJumpLantern", "FatBoyJumpFloor").Concat(Clips(0.3f, numbered)).ToArray();
 
-		// Kept across scene loads by its singleton, so it stands at the root.
+		// Its singleton keeps it across scene loads (so it stands at the root): a reload uses the one kept.
+		mixer = Object.FindObjectOfType<AudioMixerMgr>();
+		if (mixer != null) return;
 		mixer = Add<AudioMixerMgr>("AudioMixerMgr");
 		AudioMixer m = new AudioMixer { name = "MainMixer" };
 		mixer.mixer = m;
@@ -288,25 +290,25 @@ public static class GameScene {
 		messages.gameObject.AddComponent<MessageStream>();
 	}
 
-	static GameObject Go(string name, Transform parent = null, float x = 0, float y = 0) {
+	public static GameObject Go(string name, Transform parent = null, float x = 0, float y = 0) {
 		GameObject go = new GameObject(name);
 		go.transform.SetParent(parent, false);
 		go.transform.localPosition = new Vector3(x, y, 0);
 		return go;
 	}
 
-	static T Add<T>(string name, Transform parent = null, float x = 0, float y = 0) where T : Component {
+	public static T Add<T>(string name, Transform parent = null, float x = 0, float y = 0) where T : Component {
 		return Go(name, parent, x, y).AddComponent<T>();
 	}
 
-	static SpriteRenderer Box(string name, Transform parent, float width, float height, Color color, float x, float y) {
+	public static SpriteRenderer Box(string name, Transform parent, float width, float height, Color color, float x, float y) {
 		SpriteRenderer r = Add<SpriteRenderer>(name, parent, x, y);
 		r.sprite = Sprite.Create(new Texture2D((int)width, (int)height), new Rect(0, 0, width, height), new Vector2(0.5f, 0.5f), 1f);
 		r.color = color;
 		return r;
 	}
 
-	static Text Label(string name, Transform parent, string text) {
+	public static Text Label(string name, Transform parent, string text) {
 		Text t = Add<Text>(name, parent);
 		t.text = text;
 		return t;
