@@ -201,7 +201,7 @@ public static class GameScene {
 			"|Fly2fall 0.3 - - AnimeEnd_roll HeroAnim_roll|Fall 0.5 loop - - HeroAnim_Fall|Land 0.2 - - AnimeEnd_land HeroAnim_Land" +
 			"|InWind 0.5 loop InWind|atk1 0.4 - - AnimeEnd_atk HeroAnim_Attack|NoHit 0.2 - - AnimeEnd_noHit|AfterHit 0.5 - afterHit AnimeEnd_afterHit",
 			"standRun>StandRun stand>Stand walk>Walk slide>Slide slideTurn>SlideTurn jump>Jump fall>Fall roll>Fly2fall land>Land inWind>InWind attack>atk1 noHit>NoHit afterHit>AfterHit",
-			"accRun>StandRun SlideTurn>StandRun preJump>Jump Fly2fall>Fall Land>StandRun atk1>Fall NoHit>Fall AfterHit>Fall");
+			"accRun>StandRun SlideTurn>StandRun Fly2fall>Fall Land>StandRun atk1>Fall NoHit>Fall AfterHit>Fall");
 	}
 
 	// states: "name length [loop|-] [tag|-] [endEvent|-] [behaviour]" joined by '|', the first one the
@@ -236,6 +236,8 @@ public static class GameScene {
 		pauseMenu.returnToTitleText = Label("returnToTitle", pauseMenu.transform, "Return to Title");
 		pauseMenu.quitGameText = Label("quitGame", pauseMenu.transform, "Quit Game");
 		pauseMenu.options = new[] { pauseMenu.languageText, pauseMenu.returnToGameText, pauseMenu.returnToTitleText, pauseMenu.quitGameText };
+		string[] keys = { "Language", "ReturnToGame", "ReturnToTitle", "QuitGame" };
+		for (int i = 0; i < keys.Length; i++) pauseMenu.options[i].gameObject.AddComponent<SmartLocalization.LocalizedText>().localizedKey = "PauseMenu." + keys[i];
 		pauseMenu.gameObject.SetActive(false);
 		pauseController.pauseMenu = pauseMenu;
 		input.pauseMenu = pauseMenu;
@@ -282,7 +284,7 @@ public static class GameScene {
 		SelfTalkbox self = Add<SelfTalkbox>("selfBox", talkr.transform);
 		self.background = Add<Image>("background", self.transform);
 		self.background.color = new Color(0, 0, 0, 0);
-		self.texts = new[] { Label("option1", self.transform, ""), Label("option2", self.transform, ""), Label("option3", self.transform, "") };
+		self.texts = new[] { Label("option1", self.transform, ""), Label("option2", self.transform, "") };
 		self.showDuration = self.closeDuration = 0.3f;
 		talkr.otherBox = other;
 		talkr.selfBox = self;

@@ -85,15 +85,25 @@ public class CameraControllerNew : MonoBehaviour, ICameraController {
 		shakeStrength = strength;
 	}
 
-	// Shows the mask, then fades it to alpha as FadeOutMask does.
+	// Shows the mask from clear and fades it to alpha, then calls back.
 	public void FadeInMask(float duration, float alpha, Action callback) {
 		mask.gameObject.SetActive(true);
 		mask.enabled = true;
-		FadeOutMask(duration, alpha, callback);
+		Color c = mask.color;
+		c.a = 0;
+		mask.color = c;
+		FadeMask(duration, alpha, callback);
 	}
 
-	// Fades the mask to alpha, then calls back; the mask stays enabled.
+	// Fades the mask to alpha, hides it (its callers show it again before use), then calls back.
 	public void FadeOutMask(float duration, float alpha, Action callback) {
+		FadeMask(duration, alpha, () => {
+			mask.enabled = false;
+			if (callback != null) callback();
+		});
+	}
+
+	void FadeMask(float duration, float alpha, Action callback) {
 		mask.DOFade(alpha, duration).OnComplete(() => {
 			if (callback != null) callback();
 		});

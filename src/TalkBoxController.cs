@@ -120,10 +120,10 @@ public class TalkBoxController : ITalkBoxController
                 switch (sentenceEvent.eventType)
                 {
                     case SentenceEvent.SentenceEventType.PLAYSFX:
-                        SoundMgr.Instance.PlaySfx((string)param["name"], (float)param["volume"], (bool)param["loop"], (float)param["fadeinTime"], 0);
+                        SoundMgr.Instance.PlaySfx((string)param["name"], System.Convert.ToSingle(param["volume"]), (bool)param["loop"], System.Convert.ToSingle(param["fadeinTime"]), 0);
                         break;
                     case SentenceEvent.SentenceEventType.PLAYMUSIC:
-                        SoundMgr.Instance.PlayBgm((string)param["name"], (float)param["volume"], (bool)param["loop"], 0,0);
+                        SoundMgr.Instance.PlayBgm((string)param["name"], System.Convert.ToSingle(param["volume"]), (bool)param["loop"], 0,0);
                         break;
                     case SentenceEvent.SentenceEventType.ENABLEINPUT:
                         IInputEventHandler inputHandler = (IInputEventHandler)GameLogicMgr.Instance.playerController.GetGO().GetComponent(typeof(IInputEventHandler));

@@ -1,6 +1,10 @@
+using System;
+using System.Collections.Generic;
 using UnityEngine;
+using UnityEngine.Events;
 using Xunit;
 
+// The host's scene (GameScene.Build) driven by frames and keys, from the title on.
 public class FlowTests : GameTest {
 	[Fact]
 	public void IntegratorMovesWithTheFrameTime() {
@@ -15,5 +19,280 @@ public class FlowTests : GameTest {
 		// Semi-implicit Euler over 60 steps of 1/60 s: v = -60, y = -60 * (1 + ... + 60) / 3600.
 		Assert.Equal(-60f, integrator.vel.y, 3);
 		Assert.Equal(-30.5f, pos.y, 3);
+	}
+
+	// Runs frames, at least one, until done; fails after max seconds.
+	internal static void Until(Func<bool> done, float max) {
+		for (float t = 0; t < max; t += Engine.frameTime) {
+			Engine.Step();
+			if (done()) return;
+		}
+		Assert.Fail("timed out");
+	}
+
+	internal static void Tap(KeyCode key) {
+		Input.Press(key);
+		Engine.Step();
+		Input.Release(key);
+		Engine.Step();
+	}
+
+	// A key once the logo is in, then the three wake-up presses, each once the previous step is done.
+	internal static void ToPlay() {
+		Until(() => GameScene.title.logo.color.a >= 1, 12);
+		Tap(KeyCode.J);
+		Until(() => GameScene.logic.currGameSection == GameScene.firstSection && GameScene.sleeper.IsShowed, 13);
+		Tap(KeyCode.J);
+		Engine.Run(0.5f);
+		Until(() => GameScene.sleeper.IsShowed, 3);
+		Tap(KeyCode.J);
+		Until(() => GameScene.cam.overlayText.gameObject.activeSelf && GameScene.cam.overlayText.color.a >= 1, 3);
+		Tap(KeyCode.J);
+		Until(() => GameScene.logic.IsStartPlay, 4);
+	}
+
+	// A trigger area in the first block whose event (as a scene wires it) runs action.
+	static void Area(Transform parent, float x, UnityAction action) {
+		BoxCollider2D box = GameScene.Add<BoxCollider2D>("area", parent, x, 100);
+		box.isTrigger = true;
+		box.size = new Vector2(100, 300);
+		ColliderTriggerEventHandler handler = box.gameObject.AddComponent<ColliderTriggerEventHandler>();
+		handler.evt = new UnityEvent();
+		handler.evt.AddListener(action);
+		box.gameObject.AddComponent<ColliderTrigger>().handler = handler;
+	}
+
+	static LevelBlock Block(GameSection section, int index, float x) {
+		LevelBlock block = GameScene.Add<LevelBlock>("block" + index, section.resourceNode.transform, x, 0);
+		block.index = index;
+		block.resources = new List<GameObject>();
+		BoxCollider2D area = GameScene.Add<LevelCheckPoint>("checkPoint", block.transform).gameObject.AddComponent<BoxCollider2D>();
+		area.isTrigger = true;
+		area.size = new Vector2(100, 200);
+		area.offset = new Vector2(0, 100);
+		return block;
+	}
+
+	// A floor as long as the host's, under the given parent.
+	static void Ground(Transform parent, float x) {
+		BoxCollider2D floor = GameScene.Add<BoxCollider2D>("ground", parent, x + 2000, -50);
+		floor.tag = "Land";
+		floor.size = GameScene.floor.size;
+	}
+
+	static void Hold(KeyCode key, Func<bool> until, float max) {
+		Input.Press(key);
+		Until(until, max);
+		Input.Release(key);
+	}
+
+	[Fact]
+	public void TitleFadesInTheLogoThenThePromptAfterTheMusicDelay() {
+		Engine.Load(GameScene.Build);
+		Engine.Step();
+		Assert.Same(GameScene.title, GameScene.logic.currGameSection);
+		AudioSource music = SoundMgr.Instance.GetAudioSource("title");
+		Until(() => music.isPlaying, 7.1f);
+		Assert.InRange(Time.time, 3f, 7.05f);
+		Assert.InRange(GameScene.title.logo.color.a, 0f, 0.02f);
+		Engine.Run(4.05f);
+		Assert.Equal(1f, GameScene.title.logo.color.a);
+		Assert.Equal(0f, GameScene.title.pressAnyKey.color.a);
+		Engine.Run(5f);
+		Assert.InRange(GameScene.title.pressAnyKey.color.a, 0.01f, 0.1f);
+		Engine.Run(4f);
+		Assert.Equal(1f, GameScene.title.pressAnyKey.color.a);
+	}
+
+	[Fact]
+	public void AKeyAfterTheLogoEntersTheFirstSectionAtItsLowestCheckpoint() {
+		Engine.Load(() => {
+			GameScene.Build();
+			GameScene.checkPoint.index = 1;
+			GameScene.Add<LevelCheckPoint>("lowest", GameScene.block.transform, 400, 0);
+		});
+		Until(() => GameScene.title.logo.color.a > 0, 7.1f);
+		Tap(KeyCode.J);
+		Engine.Run(4f);
+		Assert.False(GameScene.cam.mask.enabled);
+		Tap(KeyCode.J);
+		Assert.True(GameScene.cam.mask.enabled);
+		Until(() => GameScene.logic.currGameSection == GameScene.firstSection, 10.1f);
+		Assert.True(GameScene.firstSection.resourceNode.activeSelf);
+		Assert.True(GameScene.block.IsEntered());
+		Assert.Equal(new Vector3(400, 0, 0), GameScene.hero.transform.position);
+		Assert.True(SoundMgr.Instance.GetAudioSource("forest").isPlaying);
+		Assert.True(SoundMgr.Instance.GetAudioSource("EnvironmentWind").isPlaying);
+		Engine.Run(1f);
+		// Looking at the sleeper, held inside the borders: 540 above the down border at -300.
+		Assert.Equal(150f, GameScene.cam.transform.position.x, 0);
+		Assert.Equal(240f, GameScene.cam.transform.position.y, 1);
+	}
+
+	[Fact]
+	public void ThreePressesWakeTheHeroAndGiveBackTheInput() {
+		Engine.Load(GameScene.Build);
+		Until(() => GameScene.title.logo.color.a >= 1, 12);
+		Tap(KeyCode.J);
+		Until(() => GameScene.logic.currGameSection == GameScene.firstSection, 10.1f);
+		// The title's white mask fades out over 10 s and is hidden: the sleeper is seen.
+		Until(() => !GameScene.cam.mask.enabled, 10.1f);
+		Assert.Equal(Color.black, GameScene.cam.mask.color);
+		Assert.True(GameScene.sleeper.IsShowed);
+		Assert.False(GameScene.hero.gameObject.activeSelf);
+		Tap(KeyCode.J);
+		Engine.Run(0.5f);
+		Assert.True(GameScene.sleeper.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName("HalfAwake"));
+		Until(() => GameScene.sleeper.IsShowed, 3);
+		Tap(KeyCode.J);
+		Until(() => GameScene.cam.overlayText.gameObject.activeSelf && GameScene.cam.overlayText.color.a >= 1, 3);
+		Assert.Equal(1f, GameScene.cam.mask.color.a);
+		Tap(KeyCode.J);
+		Assert.True(GameScene.hero.gameObject.activeSelf);
+		Until(() => GameScene.logic.IsStartPlay, 4);
+		Assert.True(InputMgr.Instance.IsChannelOpen(GameScene.hero));
+		Assert.False(GameScene.cam.mask.enabled);
+		Hold(KeyCode.D, () => GameScene.hero.transform.position.x > 300, 2);
+		Engine.Run(1f);
+		Assert.Equal(GameScene.hero.transform.position.x, GameScene.cam.transform.position.x, 0);
+	}
+
+	[Fact]
+	public void PushSectionSwapsUnderTheMaskAndAnEndSectionEndsTheGame() {
+		GameSection next = null, end = null;
+		Engine.Load(() => {
+			GameScene.Build();
+			next = GameScene.Add<GameSection>("NextSection", GameScene.logic.transform);
+			GameScene.Section(next, 10000, 240, 9000, 14000, -300, 1500);
+			LevelBlock block = Block(next, 0, 10000);
+			Ground(block.transform, 10000);
+			Area(block.transform, 300, () => GameScene.logic.PushSection("EndSection"));
+			end = GameScene.Add<GameSection>("EndSection", GameScene.logic.transform);
+			end.isEnd = true;
+			GameScene.Section(end, 0, 0, 0, 0, 0, 0);
+			Area(GameScene.block.transform, 300, () => GameScene.logic.PushSection("NextSection"));
+		});
+		ToPlay();
+		SpriteRenderer mask = GameScene.cam.overlayMask;
+		// Let go before the area: once the mask starts, a key-up would not reach the hero.
+		Hold(KeyCode.D, () => GameScene.hero.transform.position.x > 170, 1);
+		Until(() => mask.enabled, 1);
+		float start = Time.time;
+		Engine.Run(2.95f);
+		Assert.Equal(1f, mask.color.a, 2);
+		Assert.Same(GameScene.firstSection, GameScene.logic.currGameSection);
+		Engine.Run(0.1f);
+		Assert.Same(next, GameScene.logic.currGameSection);
+		Assert.False(GameScene.firstSection.resourceNode.activeSelf);
+		Assert.Equal(new Vector3(10000, 0, 0), GameScene.hero.transform.position);
+		// A key held down before the input comes back at 5 s is not seen; one pressed after is.
+		Input.Press(KeyCode.D);
+		Until(() => mask.color.a == 0, 2);
+		Assert.InRange(Time.time - start, 4.95f, 5.05f);
+		Assert.Equal(10000f, GameScene.hero.transform.position.x);
+		Input.Release(KeyCode.D);
+		Engine.Step();
+		Hold(KeyCode.D, () => GameScene.logic.IsGameEnd, 2);
+		Assert.False(next.resourceNode.activeSelf);
+		Assert.False(end.resourceNode.activeSelf);
+	}
+
+	[Fact]
+	public void BlocksSlideWithTheHeroAndCheckpointsSetWhereResetBringsHimBack() {
+		LevelBlock b1 = null, b2 = null, b3 = null;
+		Engine.Load(() => {
+			GameScene.Build();
+			b1 = Block(GameScene.firstSection, 1, 800);
+			b2 = Block(GameScene.firstSection, 2, 1600);
+			b3 = Block(GameScene.firstSection, 3, 2400);
+			// Outside the blocks, so it stays when the first block (with the host's floor) is switched off.
+			Ground(GameScene.firstSection.resourceNode.transform, 0);
+			BoxCollider2D area = GameScene.Add<CheckPoint>("plain", b2.transform, 400, 0).gameObject.AddComponent<BoxCollider2D>();
+			area.isTrigger = true;
+			area.size = new Vector2(100, 200);
+		});
+		ToPlay();
+		Assert.True(b1.IsActive() && b2.IsActive());
+		Assert.False(b3.IsActive());
+		Hold(KeyCode.D, () => b1.IsEntered(), 2);
+		Assert.False(GameScene.block.IsEntered());
+		Assert.True(b3.IsActive());
+		Until(() => GameScene.hero.GetState().Equals(ActionState.stand), 2);
+		// R resets the section: the block's items, the hero among them, back at the last checkpoint.
+		Tap(KeyCode.R);
+		Until(() => GameScene.hero.transform.position == new Vector3(800, 0, 0), 4);
+		Hold(KeyCode.D, () => GameScene.hero.transform.position.x > 2100, 3);
+		Assert.True(b2.IsEntered());
+		Assert.False(GameScene.block.IsActive() || GameScene.block.gameObject.activeSelf);
+		Until(() => GameScene.hero.GetState().Equals(ActionState.stand), 2);
+		Tap(KeyCode.R);
+		Until(() => GameScene.hero.transform.position == new Vector3(2000, 0, 0), 4);
+	}
+
+	[Fact]
+	public void TutorialPausesOnUnscaledTimeAndAPickupPausesThenResumes() {
+		SpriteRenderer gem = null;
+		Engine.Load(() => {
+			GameScene.Build();
+			// A tip whose action (J there) shows the tutorial.
+			ControlTips tip = GameScene.Add<ControlTips>("tip", GameScene.block.transform, 300, 0);
+			tip.tag = "ControlTips";
+			BoxCollider2D area = tip.gameObject.AddComponent<BoxCollider2D>();
+			area.isTrigger = true;
+			area.size = new Vector2(100, 300);
+			tip.tipsContent = GameScene.Box("content", tip.transform, 40, 40, Color.white, 0, 250);
+			EventContrlTipsHandler handler = tip.gameObject.AddComponent<EventContrlTipsHandler>();
+			handler.canDoTipsAction = true;
+			handler.actionEvent = new UnityEvent();
+			handler.actionEvent.AddListener(() => GameScene.logic.ShowTutorial(2));
+			tip.handler = handler;
+			gem = GameScene.Box("gem", GameScene.block.transform, 40, 40, Color.white, 800, 100);
+			gem.gameObject.AddComponent<BoxCollider2D>().isTrigger = true;
+			gem.gameObject.AddComponent<CollectableItem>();
+		});
+		ToPlay();
+		Hold(KeyCode.D, () => GameScene.hero.transform.position.x > 300, 1);
+		Until(() => GameScene.hero.GetState().Equals(ActionState.stand), 2);
+		Tap(KeyCode.J);
+		Assert.True(GameScene.logic.IsPause());
+		Assert.Equal(0f, Time.timeScale);
+		Assert.Equal(2, GameScene.logic.currTutorialIndex);
+		Vector3 at = GameScene.hero.transform.position;
+		Engine.Run(0.25f);
+		Assert.Equal(0.65f, GameScene.cam.overlayMask.color.a, 3);
+		Assert.Equal(at, GameScene.hero.transform.position);
+		// The pause reaches the block's items: the hero's animator stops.
+		Assert.False(GameScene.hero.GetComponent<Animator>().enabled);
+		// Closing the tutorial is the scene's UI; time comes back once the overlay has faded out.
+		GameScene.logic.Pause(false, true, true);
+		Engine.Run(0.1f);
+		Assert.Equal(0f, Time.timeScale);
+		Engine.Run(0.15f);
+		Assert.Equal(1f, Time.timeScale);
+		Assert.False(GameScene.cam.overlayMask.enabled);
+		Hold(KeyCode.D, () => GameScene.logic.IsPause(), 2);
+		Assert.Same(Camera.main.transform, gem.transform.parent);
+		Engine.Run(0.5f);
+		Assert.Equal(0.5f, GameScene.cam.mask.color.a, 3);
+		Assert.Equal(1f, gem.color.a);
+		Until(() => !GameScene.logic.IsPause(), 1.1f);
+		Engine.Run(0.15f);
+		Assert.False(GameScene.cam.mask.enabled);
+		Assert.False(gem.gameObject.activeSelf);
+	}
+
+	[Fact]
+	public void RunTimerShowsTheTotalAtTheEndUntilTClearsIt() {
+		Engine.Load(() => {
+			GameScene.Build();
+			Area(GameScene.block.transform, 300, () => GameScene.logic.EndPlay());
+		});
+		ToPlay();
+		float start = Time.realtimeSinceStartup;
+		TextMesh text = GameScene.logic.timeText;
+		Hold(KeyCode.D, () => text.text != "", 2);
+		Assert.Equal("Total: " + (Time.realtimeSinceStartup - start).ToString("F2") + "s", text.text);
+		Tap(KeyCode.T);
+		Assert.Equal("", text.text);
 	}
 }

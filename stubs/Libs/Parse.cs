@@ -8,7 +8,7 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
 public class ParseClass {
-	static readonly HttpClient http = new HttpClient { Timeout = TimeSpan.FromSeconds(30) };
+	static readonly HttpClient http = new HttpClient();
 	readonly string path;
 
 	public ParseClass(string path) { this.path = path; }

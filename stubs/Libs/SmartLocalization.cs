@@ -1,6 +1,7 @@
 // Replacement for SmartLocalization, written from the game's calls: loads the key=value language files shipped under Resources/Languages.
 using System.Collections.Generic;
 using UnityEngine;
+using UnityEngine.UI;
 
 namespace SmartLocalization {
 	public class SmartCultureInfo {
@@ -12,6 +13,7 @@ namespace SmartLocalization {
 		Dictionary<string, string> texts = new Dictionary<string, string>();
 
 		public SmartCultureInfo CurrentlyLoadedCulture { get; private set; }
+		public event System.Action<LanguageManager> OnChangeLanguage;
 
 		public static LanguageManager Instance {
 			get {
@@ -38,6 +40,7 @@ namespace SmartLocalization {
 					texts[line.Substring(0, i).Trim()] = line.Substring(i + 1).TrimEnd('\r');
 			}
 			CurrentlyLoadedCulture = new SmartCultureInfo { languageCode = languageCode };
+			if (OnChangeLanguage != null) OnChangeLanguage(this);
 		}
 
 		public string GetTextValue(string key) {
@@ -46,6 +49,26 @@ namespace SmartLocalization {
 				return value;
 			Debug.LogError("LanguageManager: no key " + key + " in " + CurrentlyLoadedCulture.languageCode);
 			return null;
+		}
+	}
+
+	// The library's component that keeps its UI Text on a key of the loaded language.
+	public class LocalizedText : MonoBehaviour {
+		public string localizedKey;
+		LanguageManager manager;
+
+		void Start() {
+			manager = LanguageManager.Instance;
+			manager.OnChangeLanguage += OnChangeLanguage;
+			OnChangeLanguage(manager);
+		}
+
+		void OnDestroy() {
+			if (manager != null) manager.OnChangeLanguage -= OnChangeLanguage;
+		}
+
+		void OnChangeLanguage(LanguageManager languageManager) {
+			GetComponent<Text>().text = languageManager.GetTextValue(localizedKey);
 		}
 	}
 }
