@@ -47,8 +47,8 @@ public static class Program {
 		return true;
 	}
 
-	// The section, the hero's state and position, the camera's position, the open menu, and whether
-	// play has started (GameLogicMgr.StartPlay).
+	// The section, the hero's state and position, the camera's position, the open menu, whether
+	// play has started (GameLogicMgr.StartPlay), and the camera's mask and overlay text while shown.
 	public static string Show() {
 		GameLogicMgr logic = GameScene.logic;
 		string section = logic.currGameSection != null ? logic.currGameSection.sectionName : logic.currSection != null ? logic.currSection.sectionName : "-";
@@ -56,7 +56,11 @@ public static class Program {
 		Vector3 h = hero.transform.position, c = GameScene.cam.transform.position;
 		MenuMgr menus = UnityEngine.Object.FindObjectOfType<MenuMgr>();
 		string menu = menus != null && menus.IsShowed && menus.currMenu != null ? menus.currMenu.name : "-";
-		return string.Format(CultureInfo.InvariantCulture, "[t={0:F2}] section: {1} | hero: {2}{3} at ({4:F1}, {5:F1}) | camera: ({6:F1}, {7:F1}) | menu: {8}{9}",
-			Time.unscaledTime, section, hero.GetState() != null ? hero.GetState().ToString() : "-", hero.gameObject.activeInHierarchy ? "" : " (hidden)", h.x, h.y, c.x, c.y, menu, logic.IsStartPlay ? " | playing" : "");
+		SpriteRenderer mask = GameScene.cam.mask;
+		TextMesh text = GameScene.cam.overlayText;
+		string screen = (mask.enabled && mask.gameObject.activeInHierarchy ? string.Format(CultureInfo.InvariantCulture, " | mask: {0} {1:F2}", mask.color.r > 0.5f ? "white" : "black", mask.color.a) : "")
+			+ (text.gameObject.activeInHierarchy && text.color.a > 0 ? string.Format(CultureInfo.InvariantCulture, " | text: \"{0}\" {1:F2}", text.text, text.color.a) : "");
+		return string.Format(CultureInfo.InvariantCulture, "[t={0:F2}] section: {1} | hero: {2}{3} at ({4:F1}, {5:F1}) | camera: ({6:F1}, {7:F1}) | menu: {8}{9}{10}",
+			Time.unscaledTime, section, hero.GetState() != null ? hero.GetState().ToString() : "-", hero.gameObject.activeInHierarchy ? "" : " (hidden)", h.x, h.y, c.x, c.y, menu, logic.IsStartPlay ? " | playing" : "", screen);
 	}
 }

@@ -201,7 +201,7 @@ public static class GameScene {
 			"|Fly2fall 0.3 - - AnimeEnd_roll HeroAnim_roll|Fall 0.5 loop - - HeroAnim_Fall|Land 0.2 - - AnimeEnd_land HeroAnim_Land" +
 			"|InWind 0.5 loop InWind|atk1 0.4 - - AnimeEnd_atk HeroAnim_Attack|NoHit 0.2 - - AnimeEnd_noHit|AfterHit 0.5 - afterHit AnimeEnd_afterHit",
 			"standRun>StandRun stand>Stand walk>Walk slide>Slide slideTurn>SlideTurn jump>Jump fall>Fall roll>Fly2fall land>Land inWind>InWind attack>atk1 noHit>NoHit afterHit>AfterHit",
-			"accRun>StandRun SlideTurn>StandRun Fly2fall>Fall Land>StandRun atk1>Fall NoHit>Fall AfterHit>Fall");
+			"accRun>StandRun SlideTurn>StandRun preJump>Jump Fly2fall>Fall Land>StandRun atk1>Fall NoHit>Fall AfterHit>Fall");
 	}
 
 	// states: "name length [loop|-] [tag|-] [endEvent|-] [behaviour]" joined by '|', the first one the

@@ -108,7 +108,7 @@ public class TalkBoxController : ITalkBoxController
 
     /// <summary>
     /// Runs scripted events in list order; the parameter keys each type reads must be present and
-    /// of the cast type, or the cast throws.
+    /// of the cast type (numbers of any numeric type), or the cast throws.
     /// </summary>
     protected void ProcessSentenceEvent(ConversationSeq seq,Sentence sentence,List<SentenceEvent> events)
     {

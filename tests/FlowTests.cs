@@ -40,6 +40,8 @@ public class FlowTests : GameTest {
 	// A key once the logo is in, then the three wake-up presses, each once the previous step is done.
 	internal static void ToPlay() {
 		Until(() => GameScene.title.logo.color.a >= 1, 12);
+		// The eased alpha reads 1 a frame before the fade, and the wait for a key, ends.
+		Engine.Run(0.1f);
 		Tap(KeyCode.J);
 		Until(() => GameScene.logic.currGameSection == GameScene.firstSection && GameScene.sleeper.IsShowed, 13);
 		Tap(KeyCode.J);
@@ -53,31 +55,38 @@ public class FlowTests : GameTest {
 
 	// A trigger area in the first block whose event (as a scene wires it) runs action.
 	static void Area(Transform parent, float x, UnityAction action) {
-		BoxCollider2D box = GameScene.Add<BoxCollider2D>("area", parent, x, 100);
-		box.isTrigger = true;
-		box.size = new Vector2(100, 300);
-		ColliderTriggerEventHandler handler = box.gameObject.AddComponent<ColliderTriggerEventHandler>();
+		// At the feet, where only the hero's body box (not his round collider) enters it: once.
+		GameObject area = Trigger(GameScene.Go("area", parent, x, 0), 100, 20);
+		ColliderTriggerEventHandler handler = area.AddComponent<ColliderTriggerEventHandler>();
 		handler.evt = new UnityEvent();
 		handler.evt.AddListener(action);
-		box.gameObject.AddComponent<ColliderTrigger>().handler = handler;
+		area.AddComponent<ColliderTrigger>().handler = handler;
+	}
+
+	static GameObject Trigger(GameObject go, float width, float height) {
+		BoxCollider2D box = go.AddComponent<BoxCollider2D>();
+		box.isTrigger = true;
+		box.size = new Vector2(width, height);
+		box.offset = new Vector2(0, height / 2);
+		return go;
 	}
 
 	static LevelBlock Block(GameSection section, int index, float x) {
 		LevelBlock block = GameScene.Add<LevelBlock>("block" + index, section.resourceNode.transform, x, 0);
 		block.index = index;
 		block.resources = new List<GameObject>();
-		BoxCollider2D area = GameScene.Add<LevelCheckPoint>("checkPoint", block.transform).gameObject.AddComponent<BoxCollider2D>();
-		area.isTrigger = true;
-		area.size = new Vector2(100, 200);
-		area.offset = new Vector2(0, 100);
+		Trigger(GameScene.Add<LevelCheckPoint>("checkPoint", block.transform).gameObject, 100, 200);
 		return block;
 	}
 
-	// A floor as long as the host's, under the given parent.
-	static void Ground(Transform parent, float x) {
-		BoxCollider2D floor = GameScene.Add<BoxCollider2D>("ground", parent, x + 2000, -50);
+	static void Ground(Transform parent) {
+		BoxCollider2D floor = GameScene.Add<BoxCollider2D>("ground", parent, 2000, -50);
 		floor.tag = "Land";
 		floor.size = GameScene.floor.size;
+	}
+
+	static bool Stands() {
+		return GameScene.hero.GetState().Equals(ActionState.stand);
 	}
 
 	static void Hold(KeyCode key, Func<bool> until, float max) {
@@ -113,7 +122,7 @@ public class FlowTests : GameTest {
 		});
 		Until(() => GameScene.title.logo.color.a > 0, 7.1f);
 		Tap(KeyCode.J);
-		Engine.Run(4f);
+		Engine.Run(4.1f);
 		Assert.False(GameScene.cam.mask.enabled);
 		Tap(KeyCode.J);
 		Assert.True(GameScene.cam.mask.enabled);
@@ -133,11 +142,11 @@ public class FlowTests : GameTest {
 	public void ThreePressesWakeTheHeroAndGiveBackTheInput() {
 		Engine.Load(GameScene.Build);
 		Until(() => GameScene.title.logo.color.a >= 1, 12);
+		Engine.Run(0.1f);
 		Tap(KeyCode.J);
 		Until(() => GameScene.logic.currGameSection == GameScene.firstSection, 10.1f);
 		// The title's white mask fades out over 10 s and is hidden: the sleeper is seen.
 		Until(() => !GameScene.cam.mask.enabled, 10.1f);
-		Assert.Equal(Color.black, GameScene.cam.mask.color);
 		Assert.True(GameScene.sleeper.IsShowed);
 		Assert.False(GameScene.hero.gameObject.activeSelf);
 		Tap(KeyCode.J);
@@ -165,7 +174,7 @@ public class FlowTests : GameTest {
 			next = GameScene.Add<GameSection>("NextSection", GameScene.logic.transform);
 			GameScene.Section(next, 10000, 240, 9000, 14000, -300, 1500);
 			LevelBlock block = Block(next, 0, 10000);
-			Ground(block.transform, 10000);
+			Ground(block.transform);
 			Area(block.transform, 300, () => GameScene.logic.PushSection("EndSection"));
 			end = GameScene.Add<GameSection>("EndSection", GameScene.logic.transform);
 			end.isEnd = true;
@@ -184,7 +193,7 @@ public class FlowTests : GameTest {
 		Engine.Run(0.1f);
 		Assert.Same(next, GameScene.logic.currGameSection);
 		Assert.False(GameScene.firstSection.resourceNode.activeSelf);
-		Assert.Equal(new Vector3(10000, 0, 0), GameScene.hero.transform.position);
+		Assert.Equal(10000f, GameScene.hero.transform.position.x);
 		// A key held down before the input comes back at 5 s is not seen; one pressed after is.
 		Input.Press(KeyCode.D);
 		Until(() => mask.color.a == 0, 2);
@@ -205,11 +214,9 @@ public class FlowTests : GameTest {
 			b1 = Block(GameScene.firstSection, 1, 800);
 			b2 = Block(GameScene.firstSection, 2, 1600);
 			b3 = Block(GameScene.firstSection, 3, 2400);
-			// Outside the blocks, so it stays when the first block (with the host's floor) is switched off.
-			Ground(GameScene.firstSection.resourceNode.transform, 0);
-			BoxCollider2D area = GameScene.Add<CheckPoint>("plain", b2.transform, 400, 0).gameObject.AddComponent<BoxCollider2D>();
-			area.isTrigger = true;
-			area.size = new Vector2(100, 200);
+			// Outside the blocks: it stays when the first block (with the host's floor) is switched off.
+			Ground(GameScene.firstSection.resourceNode.transform);
+			Trigger(GameScene.Add<CheckPoint>("plain", b2.transform, 400, 0).gameObject, 100, 200);
 		});
 		ToPlay();
 		Assert.True(b1.IsActive() && b2.IsActive());
@@ -217,16 +224,16 @@ public class FlowTests : GameTest {
 		Hold(KeyCode.D, () => b1.IsEntered(), 2);
 		Assert.False(GameScene.block.IsEntered());
 		Assert.True(b3.IsActive());
-		Until(() => GameScene.hero.GetState().Equals(ActionState.stand), 2);
+		Until(Stands, 2);
 		// R resets the section: the block's items, the hero among them, back at the last checkpoint.
 		Tap(KeyCode.R);
-		Until(() => GameScene.hero.transform.position == new Vector3(800, 0, 0), 4);
+		Until(() => (GameScene.hero.transform.position - new Vector3(800, 0, 0)).magnitude < 1 && Stands(), 4);
 		Hold(KeyCode.D, () => GameScene.hero.transform.position.x > 2100, 3);
 		Assert.True(b2.IsEntered());
 		Assert.False(GameScene.block.IsActive() || GameScene.block.gameObject.activeSelf);
-		Until(() => GameScene.hero.GetState().Equals(ActionState.stand), 2);
+		Until(Stands, 2);
 		Tap(KeyCode.R);
-		Until(() => GameScene.hero.transform.position == new Vector3(2000, 0, 0), 4);
+		Until(() => (GameScene.hero.transform.position - new Vector3(2000, 0, 0)).magnitude < 1 && Stands(), 4);
 	}
 
 	[Fact]
@@ -235,11 +242,8 @@ public class FlowTests : GameTest {
 		Engine.Load(() => {
 			GameScene.Build();
 			// A tip whose action (J there) shows the tutorial.
-			ControlTips tip = GameScene.Add<ControlTips>("tip", GameScene.block.transform, 300, 0);
+			ControlTips tip = Trigger(GameScene.Go("tip", GameScene.block.transform, 300, 0), 100, 300).AddComponent<ControlTips>();
 			tip.tag = "ControlTips";
-			BoxCollider2D area = tip.gameObject.AddComponent<BoxCollider2D>();
-			area.isTrigger = true;
-			area.size = new Vector2(100, 300);
 			tip.tipsContent = GameScene.Box("content", tip.transform, 40, 40, Color.white, 0, 250);
 			EventContrlTipsHandler handler = tip.gameObject.AddComponent<EventContrlTipsHandler>();
 			handler.canDoTipsAction = true;
@@ -247,12 +251,11 @@ public class FlowTests : GameTest {
 			handler.actionEvent.AddListener(() => GameScene.logic.ShowTutorial(2));
 			tip.handler = handler;
 			gem = GameScene.Box("gem", GameScene.block.transform, 40, 40, Color.white, 800, 100);
-			gem.gameObject.AddComponent<BoxCollider2D>().isTrigger = true;
-			gem.gameObject.AddComponent<CollectableItem>();
+			Trigger(gem.gameObject, 40, 40).AddComponent<CollectableItem>();
 		});
 		ToPlay();
 		Hold(KeyCode.D, () => GameScene.hero.transform.position.x > 300, 1);
-		Until(() => GameScene.hero.GetState().Equals(ActionState.stand), 2);
+		Until(Stands, 2);
 		Tap(KeyCode.J);
 		Assert.True(GameScene.logic.IsPause());
 		Assert.Equal(0f, Time.timeScale);

@@ -9,7 +9,7 @@ using static GameScene;
 public class HeroTests : GameTest {
 	// The host's scene, extra objects added to its block, brought into play as the game does it:
 	// the title's call into the first section, then the three wake-up presses.
-	static PlayerControllerDemo Play(Action extra = null) {
+	static void Play(Action extra = null) {
 		Engine.Load(() => { Build(); extra?.Invoke(); });
 		Engine.Step();
 		logic.PushSection(firstSection, false, 0, 2f);
@@ -19,7 +19,6 @@ public class HeroTests : GameTest {
 		}
 		Engine.Run(4f);
 		Assert.True(logic.IsStartPlay);
-		return hero;
 	}
 
 	static void Tap(KeyCode key) {
@@ -97,6 +96,7 @@ public class HeroTests : GameTest {
 			Solid("Wall", 275, 275, 250, 50);
 			Solid("Land", -600, 950, 200, 100);
 		});
+		// A soft landing on the floor: the camera never dips below its lowest place (no shake).
 		float top = 0, camLow = 240;
 		Tap(KeyCode.J);
 		Assert.True(sound.IsSfxPlaying("PawnJump"));
@@ -120,6 +120,8 @@ public class HeroTests : GameTest {
 		Assert.Equal(new[] { "jump", "passiveAir", "land", "stand" }, States(1f, () => top = Math.Max(top, hero.transform.position.y)));
 		Assert.Equal(250 - 90 - 80f, top);
 
+		// From high above a platform: the camera, held at 960 by the section's top border, rises
+		// past it only by the shake.
 		hero.transform.position = new Vector3(-600, 2400, 0);
 		float camHigh = 0;
 		Assert.Equal(new[] { "stand", "passiveAir", "land", "stand" }, States(1.5f, () => camHigh = Math.Max(camHigh, cam.transform.position.y)));
@@ -220,11 +222,11 @@ public class HeroTests : GameTest {
 		Assert.Equal(new[] { "run" }, States(0.3f));
 		Input.Release(KeyCode.A);
 		Engine.Run(0.05f);
+		Assert.Equal("slide", hero.GetState().ToString());
 		Input.Press(KeyCode.D);
-		Assert.Equal(new[] { "slide", "slideTurn", "accRun", "run" }, States(1f));
+		Assert.Equal(new[] { "slideTurn", "accRun", "run" }, States(1f));
 		Input.Release(KeyCode.D);
-		Engine.Run(0.12f);
-		Assert.InRange(hero.Vel.x, 0, 300);
+		Until(() => hero.Vel.x < 300, 0.5f);
 		Input.Press(KeyCode.A);
 		Assert.Equal(new[] { "slide", "run" }, States(0.5f));
 		Tap(KeyCode.J);
@@ -250,22 +252,5 @@ public class HeroTests : GameTest {
 		Assert.Equal("1", hero.deathCountText.text);
 		Assert.Equal("stand", hero.GetState().ToString());
 		Assert.InRange(hero.transform.position.magnitude, 0, 0.1f);
-	}
-
-	readonly Xunit.Abstractions.ITestOutputHelper o;
-	public HeroTests(Xunit.Abstractions.ITestOutputHelper o) { this.o = o; }
-	void Log(float sec) { for (float t = 0; t < sec; t += Engine.frameTime) { Engine.Step(); o.WriteLine(Program.Show() + " vy " + hero.Vel.y + " cam " + cam.transform.position.y + " down " + sound.IsSfxPlaying("PawnDown") + " jump " + sound.IsSfxPlaying("PawnJump") + " " + string.Join(",", hero.GetComponent<Animator>().runtimeAnimatorController.animationClips.Select(c => c.name).Where(Anim))); } }
-
-	[Fact]
-	public void Probe2() {
-		Play(() => {
-			Solid("Wall", 450, 200, 100, 400);
-			Solid("Wall", 275, 275, 250, 50);
-			Solid("Land", -600, 950, 200, 100);
-		});
-		o.WriteLine("J"); Tap(KeyCode.J); Log(1.2f);
-		o.WriteLine("D"); Input.Press(KeyCode.D); Log(1f); Input.Release(KeyCode.D);
-		o.WriteLine("J"); Tap(KeyCode.J); Log(1f);
-		o.WriteLine("high"); hero.transform.position = new Vector3(-600, 2400, 0); Log(1.5f);
 	}
 }

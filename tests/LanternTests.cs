@@ -14,7 +14,6 @@ public class LanternTests : GameTest {
 	SpiralLeafGenerator leaves;
 	AdvancedRotator swing;
 	FireContainer container;
-	FireLuancherFire fire;
 
 	// The host's scene started in its first section (no title, no wake-up), the job's objects in
 	// its block; the hero stands at x 0.
@@ -120,9 +119,7 @@ public class LanternTests : GameTest {
 		container.tag = "Attackable";
 		container.next = Lamp<Lantern>("lantern", 600, 700);
 		container.fireSpeed = 1000;
-		container.needCooldown = true;
-		container.cooldownTime = 1;
-		container.once = once;
+		container.needCooldown = container.once = once;
 		Box("cup", container.transform, 80, 40, Color.white, 0, -30);
 		FireLauncher launcher = Add<FireLauncher>("launcher", block.transform, 900, 400);
 		launcher.transform.rotation = Quaternion.Euler(0, 0, 180);
@@ -131,7 +128,7 @@ public class LanternTests : GameTest {
 		launcher.shootAtStart = true;
 		launcher.fireSpeed = 1200;
 		launcher.defaultFireDisappearTime = 10;
-		fire = Add<FireLuancherFire>("fireLauncherFire", prefabs);
+		FireLuancherFire fire = Add<FireLuancherFire>("fireLauncherFire", prefabs);
 		fire.tag = "launcherFire";
 		fire.noHurtTime = 2;
 		fire.gameObject.AddComponent<SpriteRenderer>();
@@ -251,5 +248,58 @@ public class LanternTests : GameTest {
 		Assert.InRange(swing.transform.eulerAngles.z, 328, 332);
 		Assert.InRange(turn.transform.eulerAngles.z, 250, 260);
 		Assert.InRange(fired, 10, 90);
+	}
+
+	// From x 0 to under the container (x 290).
+	static void WalkRight() {
+		Input.Press(KeyCode.D);
+		Engine.Run(0.6f);
+		Input.Release(KeyCode.D);
+		Engine.Run(1f);
+	}
+
+	[Fact]
+	public void TheFireContainerCatchesLauncherFireAndAStrikeLaunchesItUp() {
+		Play(() => World(false));
+		FireLuancherFire caught = UnityEngine.Object.FindObjectOfType<FireLuancherFire>();
+		Assert.Equal(container.transform, caught.transform.parent);
+		Assert.Equal(container.transform.position, caught.transform.position);
+		WalkRight();
+		Strikes(1);
+		Engine.Run(0.3f);
+		Assert.True(caught.isFireByPlayer());
+		Assert.NotEqual(container.transform, caught.transform.parent);
+		// Along the container's up at its fireSpeed.
+		Vector3 at = caught.transform.position;
+		Engine.Step();
+		Assert.Equal(at + new Vector3(0, 1000 / 60f, 0), caught.transform.position);
+		Assert.True(container.Available());
+	}
+
+	[Fact]
+	public void TheHerosDeathBringsTheKeyItsTargetsTheSwingAndTheContainerBack() {
+		Play(() => World(true));
+		LanternKey key = UnityEngine.Object.FindObjectOfType<LanternKey>();
+		Strikes(2);
+		WalkRight();
+		Strikes(1);
+		Engine.Run(1.5f);
+		Assert.False(key.gameObject.activeSelf || container.gameObject.activeSelf);
+		Assert.NotEqual(30, swing.transform.eulerAngles.z);
+		Assert.Equal(0, leaves.transform.childCount);
+		Tap(KeyCode.R);
+		Engine.Run(1f);
+		Assert.True(key.gameObject.activeSelf && container.gameObject.activeSelf && container.GetComponent<BoxCollider2D>().enabled);
+		Assert.DoesNotContain(key.lights, l => l.enabled);
+		Assert.All(container.GetComponentsInChildren<SpriteRenderer>(), r => Assert.Equal(1, r.color.a));
+		Assert.Equal(new Vector3(-300, 100, 0), door.transform.position);
+		Assert.Equal(0, rotator.transform.eulerAngles.z);
+		// The platform is back at its start and on its first path again.
+		Assert.Equal(100, path.transform.position.y);
+		Assert.InRange(path.transform.position.x, -600, -590);
+		Assert.Equal(30, swing.transform.eulerAngles.z, 1);
+		Assert.InRange(leaves.transform.childCount, 5, 10);
+		Engine.Run(1f);
+		Assert.Equal(0, rotator.transform.eulerAngles.z);
 	}
 }

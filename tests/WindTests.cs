@@ -130,15 +130,16 @@ public class WindTests : GameTest {
 		});
 		Engine.Step();
 		GameScene.logic.PushSection(GameScene.firstSection);
-		Engine.Run(2.1f);
+		Engine.Step();
 		AudioSource leaves = SoundMgr.Instance.GetAudioSource("Leaves"), ambience = SoundMgr.Instance.GetAudioSource("EnvironmentWind");
 		bool full = false, waved = false, fell = false, calm = false;
-		for (int i = 0; i < 900 && !calm; i++) {
+		for (int i = 0; i < 960 && !calm; i++) {
 			Engine.Step();
 			float w = Mathf.Clamp01(wind.power / 10);
 			Assert.Equal(1 + 0.2f * w, Mixer("WindPitch"), 3);
 			Assert.Equal(0.2f + 0.8f * w, leaves.volume, 3);
-			Assert.Equal(0.1f + 0.7f * w, ambience.volume, 3);
+			// The ambience floor fades in from 0 over the first 2 s.
+			if (Time.time > 2) Assert.Equal(0.1f + 0.7f * w, ambience.volume, 3);
 			Assert.Equal(wind.power / 10, grass.speed, 3);
 			Assert.Equal(wind.power, grass.GetFloat("windPower"), 3);
 			full |= wind.power >= 10;
@@ -211,5 +212,97 @@ public class WindTests : GameTest {
 		Assert.True(seen.Count < 20);
 		Assert.True(bulletsStopped > 0);
 		Assert.True(pool.GetComponentsInChildren<LeafWeapon>(true).Length + bullets.Sum(s => s.GetComponentsInChildren<LeafWeapon>().Length) <= 6);
+	}
+
+	[Fact]
+	public void GeneratorsHandOutPooledEffectsTracksAndBullets() {
+		ObjectPool pool = null;
+		BezierCurveManager curve = null;
+		Engine.Load(() => {
+			GameScene.Build();
+			SpriteRenderer fx = GameScene.Box("Spark", GameScene.prefabs, 10, 10, Color.white, 0, 0);
+			fx.gameObject.AddComponent<Integrator>();
+			BezierEffectElement element = fx.gameObject.AddComponent<BezierEffectElement>();
+			element.speed = 500; element.downTime = 0.5f;
+			GameScene.Box("glow", fx.transform, 5, 5, Color.white, 0, 0).gameObject.AddComponent<Arounder>().width = 40;
+			SpawnableObject track = GameScene.Add<SpawnableObject>("Track", GameScene.prefabs);
+			track.gameObject.AddComponent<TrailRenderer>();
+			pool = GameScene.Add<ObjectPool>("pool");
+			pool.objectPrefabs = new[] { fx.gameObject, track.gameObject, BulletPrefab() };
+			curve = Curve("curve", null, 0, 0);
+			GameScene.Add<GeneralGenerator>("sparks", curve.transform).prefab = fx.gameObject;
+			curve.GetComponentInChildren<GeneralGenerator>().numPerSecond = 2;
+			DirectionalWindTrackGenerator tracks = GameScene.Add<DirectionalWindTrackGenerator>("tracks", curve.transform, 0, -500);
+			tracks.prefab = track.gameObject; tracks.numPerSecond = 2; tracks.lifeTime = 1; tracks.vel = new Vector2(100, 0);
+			Shooter shooter = GameScene.Add<Shooter>("shooter");
+			shooter.numPerSecond = 4;
+			shooter.gameObject.AddComponent<LeafShooter>();
+		});
+		var sparks = new HashSet<BezierEffectElement>();
+		var trackSeen = new HashSet<SpawnableObject>();
+		bool swung = false, coasted = false;
+		int sparkSpawns = 0, trackSpawns = 0;
+		for (int i = 0; i < 360; i++) {
+			var before = Object.FindObjectsOfType<BezierEffectElement>().ToList();
+			var tracksBefore = Object.FindObjectsOfType<SpawnableObject>().ToList();
+			Engine.Step();
+			foreach (BezierEffectElement e in Object.FindObjectsOfType<BezierEffectElement>()) {
+				if (!before.Contains(e)) { sparkSpawns++; sparks.Add(e); }
+				float t = e.GetBezierTimer();
+				if (t > 0 && t <= 1) Assert.InRange(Off(curve, e.transform.position), 0, 4);
+				if (t > 1) {
+					// Past the curve's end it coasts on along the last tangent, fading.
+					Assert.InRange(e.transform.position.y, 499, 502);
+					Assert.True(e.transform.position.x > 1000);
+					Assert.True(e.GetComponent<SpriteRenderer>().color.a < 1);
+					coasted = true;
+				}
+				swung |= Mathf.Abs(e.transform.GetChild(0).localPosition.y) > 10;
+			}
+			foreach (SpawnableObject o in Object.FindObjectsOfType<SpawnableObject>()) {
+				if (!tracksBefore.Contains(o)) { trackSpawns++; trackSeen.Add(o); }
+				Assert.InRange(o.transform.localPosition.x, 0, 121);
+			}
+		}
+		Assert.True(coasted && swung);
+		Assert.True(sparkSpawns > sparks.Count && trackSpawns > trackSeen.Count);
+		Assert.Equal(trackSeen.Count, trackSeen.Count(o => o.gameObject.activeSelf || o.transform.parent == pool.transform));
+		// The shooter took a bullet from the pool four times a second.
+		Assert.InRange(Object.FindObjectsOfType<LeafWeapon>().Length, 22, 24);
+	}
+
+	[Fact]
+	public void LocalWindBlowsALanternOffItsSinePathAndALeafAlong() {
+		Lantern lantern = null;
+		Leaf leaf = null;
+		Engine.Load(() => GameScene.Build());
+		Engine.Step();
+		Vector3 cam = GameScene.cam.transform.position;
+		Engine.Load(() => {
+			LocalDirectionalWind wind = Trigger<LocalDirectionalWind>("gust", cam.x, cam.y, 400, 400);
+			wind.power = 400; wind.direction = Vector2.right;
+			lantern = GameScene.Add<Lantern>("lantern", null, cam.x + 150, cam.y);
+			lantern.gameObject.AddComponent<BoxCollider2D>().size = new Vector2(40, 60);
+			lantern.gameObject.AddComponent<Rigidbody2D>();
+			lantern.gameObject.AddComponent<Integrator>();
+			lantern.gameObject.AddComponent<SinMove>().bias = 10;
+			lantern.maxSpeedInWind = 300; lantern.dampingFactor = 0.9f;
+			leaf = Object.Instantiate(LeafPrefab(), new Vector3(cam.x - 150, cam.y + 100, 0), Quaternion.identity).GetComponent<Leaf>();
+		});
+		leaf.SetLifeTime(100);
+		SinMove sine = lantern.GetComponent<SinMove>();
+		Integrator drift = leaf.GetComponent<Integrator>();
+		Engine.Run(0.5f);
+		Assert.False(sine.enabled);
+		Assert.True(lantern.transform.position.x > cam.x + 190);
+		Assert.True(drift.vel.x > 50);
+		// Out of the wind the leaf drifts on under the calm global wind; the lantern brakes, turns
+		// back and is tweened onto its sine path around where it stopped.
+		Engine.Run(3.5f);
+		Assert.True(leaf.transform.position.x > cam.x + 200);
+		Assert.Equal(0, drift.accel.x);
+		Assert.True(sine.enabled);
+		Assert.Equal(sine.GetCurrentPos(), (Vector2)lantern.transform.position);
+		Assert.True(lantern.transform.position.x > cam.x + 200);
 	}
 }
