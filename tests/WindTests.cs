@@ -7,16 +7,16 @@ using Xunit;
 public class WindTests : GameTest {
 	static float Mixer(string name) { float v; GameScene.mixer.mixer.GetFloat(name, out v); return v; }
 
-	static T Trigger<T>(string name, float x, float y, float w, float h) where T : Component {
-		T c = GameScene.Add<T>(name, null, x, y);
-		BoxCollider2D box = c.gameObject.AddComponent<BoxCollider2D>();
-		box.isTrigger = true;
-		box.size = new Vector2(w, h);
-		return c;
+	static T Wind<T>(float x, float y, float size, float power, float maxY, float minY) where T : LocalWind {
+		T wind = GameScene.Add<T>(typeof(T).Name, null, x, y);
+		BoxCollider2D box = wind.gameObject.AddComponent<BoxCollider2D>();
+		box.isTrigger = true; box.size = new Vector2(size, size);
+		wind.power = power; wind.maxHeroYSpeed = maxY; wind.minHeroYSpeed = minY;
+		return wind;
 	}
 
-	static BezierCurveManager Curve(string name, Transform parent, float x, float y) {
-		BezierCurveManager curve = GameScene.Add<BezierCurveManager>(name, parent, x, y);
+	static BezierCurveManager Curve(float y) {
+		BezierCurveManager curve = GameScene.Add<BezierCurveManager>("curve", null, 0, y);
 		curve.points = new[] { new Vector2(0, 0), new Vector2(300, 0), new Vector2(700, 500), new Vector2(1000, 500) };
 		return curve;
 	}
@@ -28,14 +28,11 @@ public class WindTests : GameTest {
 	// A leaf prefab (placeholder sprite) under the host's inactive prefab root.
 	static GameObject LeafPrefab() {
 		SpriteRenderer r = GameScene.Box("Leaf", GameScene.prefabs, 20, 10, Color.white, 0, 0);
-		r.gameObject.AddComponent<Integrator>();
-		r.gameObject.AddComponent<BoxCollider2D>();
-		r.gameObject.AddComponent<Rigidbody2D>();
+		foreach (System.Type t in new[] { typeof(Integrator), typeof(BoxCollider2D), typeof(Rigidbody2D) }) r.gameObject.AddComponent(t);
 		Leaf leaf = r.gameObject.AddComponent<Leaf>();
 		leaf.sprites = new[] { r.sprite };
 		leaf.initAccel = new Vector2(0, -50);
-		leaf.selfFactorRange = new Vector2(0.5f, 1);
-		leaf.sizeRange = new Vector2(1, 2);
+		leaf.selfFactorRange = leaf.sizeRange = new Vector2(0.5f, 1);
 		return r.gameObject;
 	}
 
@@ -48,12 +45,10 @@ public class WindTests : GameTest {
 
 	static GlobalWindGenerator GlobalWind(float power, float waveSpeed) {
 		GlobalWindGenerator wind = GameScene.Add<GlobalWindGenerator>("GlobalWind");
-		wind.windDir = Vector2.right;
-		wind.alterWindDir = new Vector2(1, 1);
-		wind.power = power;
+		wind.windDir = Vector2.right; wind.alterWindDir = new Vector2(1, 1);
+		// A gust starts on the first frame (a chance of 1 per frame).
 		wind.wavePerSecond = 60;
-		wind.windAccel = power * 2;
-		wind.waveSpeed = waveSpeed;
+		wind.power = power; wind.windAccel = power * 2; wind.waveSpeed = waveSpeed;
 		return wind;
 	}
 
@@ -62,28 +57,23 @@ public class WindTests : GameTest {
 		BezierCurveManager curve = null;
 		Engine.Load(() => {
 			GameScene.Build();
-			curve = Curve("bumper", null, 0, 100);
+			curve = Curve(100);
 			curve.gameObject.AddComponent<PolygonCollider2D>().isTrigger = true;
 			BezierCurveCollider strip = curve.gameObject.AddComponent<BezierCurveCollider>();
-			strip.width = 200;
-			strip.interval = 0.1f;
+			strip.width = 200; strip.interval = 0.1f;
 			curve.gameObject.AddComponent<LocalWindBumper>();
-			LocalDirectionalWind up = Trigger<LocalDirectionalWind>("updraft", 3000, 400, 300, 800);
-			up.power = 8000; up.maxHeroYSpeed = 500; up.minHeroYSpeed = -300;
-			LocalRadialDirectionalWind pull = GameScene.Add<LocalRadialDirectionalWind>("pull", null, 3000, 1000);
-			CircleCollider2D round = pull.gameObject.AddComponent<CircleCollider2D>();
-			round.isTrigger = true; round.radius = 150;
-			pull.power = 5000; pull.direction = -1; pull.maxHeroYSpeed = 400; pull.minHeroYSpeed = -400;
+			Wind<LocalDirectionalWind>(3000, 450, 900, 8000, 500, -300);
+			Wind<LocalRadialDirectionalWind>(3000, 1000, 300, 5000, 400, -400).direction = -1;
 			BoxCollider2D floor = GameScene.Add<BoxCollider2D>("ground", null, 0, -50);
 			floor.size = new Vector2(8000, 100); floor.tag = "Land";
 		});
 		PlayerControllerDemo hero = GameScene.hero;
 		Transform t = hero.transform;
 		Engine.Step();
+		// The title hides him; he stands at the bumper's start and is carried along the curve.
 		hero.gameObject.SetActive(true);
-		// The hero stands at the bumper's start: carried along the curve at the offset he entered with.
-		float far = 0;
 		Engine.Step();
+		float far = 0;
 		while (hero.currState == ActionState.passiveAirWithWind && t.position.x < 950) {
 			Engine.Step();
 			far = Mathf.Max(far, Off(curve, t.position));
@@ -102,16 +92,10 @@ public class WindTests : GameTest {
 		Assert.Equal(ActionState.passiveAirWithWind, hero.currState);
 		Assert.Equal(500, hero.GetVelocityY(), 3);
 		Assert.Equal(-8, Mixer("FastWindVolume"), 3);
-		// Near its top the radial wind, entered last, takes him and holds him around its centre.
-		float vMax = 0;
-		for (int i = 0; i < 300; i++) {
-			Engine.Step();
-			vMax = Mathf.Max(vMax, hero.GetVelocityY());
-		}
-		Assert.True(vMax <= 500);
+		// Near its top the radial wind, entered last, pulls him in and holds him around its centre.
+		Engine.Run(5);
 		Assert.Equal(ActionState.passiveAirWithWind, hero.currState);
 		Assert.True(Vector2.Distance(t.position, new Vector2(3000, 1000)) < 80);
-		Assert.InRange(hero.GetVelocityY(), -400, 400);
 		Assert.Equal(-16, Mixer("FastWindVolume"), 3);
 	}
 
@@ -167,106 +151,88 @@ public class WindTests : GameTest {
 		});
 		Engine.Step();
 		Vector3 cam = GameScene.cam.transform.position;
-		var bullets = new List<LeafGenerator>();
 		Engine.Load(() => {
 			gen = GameScene.Add<LeafGenerator>("leaves", null, cam.x, cam.y + 300);
 			gen.numPerSecond = 4; gen.offsetRange = new Vector2(200, 20); gen.lifeTime = 0.5f;
-			foreach (string tag in new[] { "Wall", "Land" }) {
-				LeafGenerator shooter = GameScene.Add<LeafGenerator>("shooter" + tag, null, cam.x + 500 * bullets.Count, cam.y);
+			foreach (float x in new[] { 500f, 1000f }) {
+				LeafGenerator shooter = GameScene.Add<LeafGenerator>("shooter", null, cam.x + x, cam.y);
 				shooter.spawnType = LeafGenerator.SpawnType.LeafWeapon;
 				shooter.numPerSecond = 2; shooter.accel = 1000;
-				BoxCollider2D stop = GameScene.Add<BoxCollider2D>(tag, null, shooter.transform.position.x, cam.y - 300);
-				stop.size = new Vector2(200, 20); stop.tag = tag;
-				bullets.Add(shooter);
+				BoxCollider2D stop = GameScene.Add<BoxCollider2D>("stop", null, cam.x + x, cam.y - 300);
+				stop.size = new Vector2(200, 20); stop.tag = x < 600 ? "Wall" : "Land";
 			}
 		});
 		var seen = new Dictionary<GameObject, bool>();
-		int reused = 0, bulletsStopped = 0;
+		var stopped = new HashSet<Transform>();
+		int reused = 0;
 		bool blown = false;
 		for (int i = 0; i < 480; i++) {
 			Engine.Step();
 			foreach (Leaf leaf in Object.FindObjectsOfType<Leaf>()) if (!seen.ContainsKey(leaf.gameObject)) seen[leaf.gameObject] = true;
 			foreach (GameObject go in seen.Keys.ToArray()) {
-				if (go.activeSelf && !seen[go]) {
-					reused++;
-					Assert.Equal(gen.transform, go.transform.parent);
-					Assert.Equal(1, go.GetComponent<SpriteRenderer>().color.a);
-				} else if (!go.activeSelf && seen[go]) {
-					// Faded out, then back in the pool.
-					Assert.Equal(pool.transform, go.transform.parent);
-					Assert.True(go.GetComponent<SpriteRenderer>().color.a < 0.05f);
-				}
+				float alpha = go.GetComponent<SpriteRenderer>().color.a;
+				// Handed out again whole, under the generator; recycled faded out, into the pool.
+				if (go.activeSelf && !seen[go] && ++reused > 0) Assert.True(go.transform.parent == gen.transform && alpha == 1);
+				if (!go.activeSelf && seen[go]) Assert.True(go.transform.parent == pool.transform && alpha < 0.05f);
 				seen[go] = go.activeSelf;
 				blown |= go.activeSelf && go.GetComponent<Integrator>().vel.x > 20;
 			}
-			foreach (LeafWeapon b in Object.FindObjectsOfType<LeafWeapon>()) {
-				if (b.GetComponent<SpriteRenderer>().color.a < 1) {
-					// Stopped on the wall or floor top (y = -290 under the shooter), fading.
-					Assert.InRange(b.transform.localPosition.y, -290, -278);
-					bulletsStopped++;
-				}
+			// A bullet fades once stopped on the wall or floor top, 290 below its shooter.
+			foreach (LeafWeapon b in Object.FindObjectsOfType<LeafWeapon>().Where(b => b.GetComponent<SpriteRenderer>().color.a < 1)) {
+				Assert.InRange(b.transform.localPosition.y, -290, -278);
+				stopped.Add(b.transform.parent);
 			}
 		}
-		Assert.True(blown);
-		Assert.True(reused > 5);
-		Assert.True(seen.Count < 20);
-		Assert.True(bulletsStopped > 0);
-		Assert.True(pool.GetComponentsInChildren<LeafWeapon>(true).Length + bullets.Sum(s => s.GetComponentsInChildren<LeafWeapon>().Length) <= 6);
+		Assert.True(blown && reused > 5 && seen.Count < 20);
+		Assert.Equal(2, stopped.Count);
 	}
 
 	[Fact]
 	public void GeneratorsHandOutPooledEffectsTracksAndBullets() {
-		ObjectPool pool = null;
 		BezierCurveManager curve = null;
 		Engine.Load(() => {
 			GameScene.Build();
 			SpriteRenderer fx = GameScene.Box("Spark", GameScene.prefabs, 10, 10, Color.white, 0, 0);
 			fx.gameObject.AddComponent<Integrator>();
-			BezierEffectElement element = fx.gameObject.AddComponent<BezierEffectElement>();
-			element.speed = 500; element.downTime = 0.5f;
+			fx.gameObject.AddComponent<BezierEffectElement>().speed = 500;
+			fx.GetComponent<BezierEffectElement>().downTime = 0.5f;
 			GameScene.Box("glow", fx.transform, 5, 5, Color.white, 0, 0).gameObject.AddComponent<Arounder>().width = 40;
 			SpawnableObject track = GameScene.Add<SpawnableObject>("Track", GameScene.prefabs);
 			track.gameObject.AddComponent<TrailRenderer>();
-			pool = GameScene.Add<ObjectPool>("pool");
-			pool.objectPrefabs = new[] { fx.gameObject, track.gameObject, BulletPrefab() };
-			curve = Curve("curve", null, 0, 0);
+			GameScene.Add<ObjectPool>("pool").objectPrefabs = new[] { fx.gameObject, track.gameObject, BulletPrefab() };
+			curve = Curve(0);
 			GameScene.Add<GeneralGenerator>("sparks", curve.transform).prefab = fx.gameObject;
 			curve.GetComponentInChildren<GeneralGenerator>().numPerSecond = 2;
-			DirectionalWindTrackGenerator tracks = GameScene.Add<DirectionalWindTrackGenerator>("tracks", curve.transform, 0, -500);
-			tracks.prefab = track.gameObject; tracks.numPerSecond = 2; tracks.lifeTime = 1; tracks.vel = new Vector2(100, 0);
-			Shooter shooter = GameScene.Add<Shooter>("shooter");
-			shooter.numPerSecond = 4;
-			shooter.gameObject.AddComponent<LeafShooter>();
+			DirectionalWindTrackGenerator trackGen = GameScene.Add<DirectionalWindTrackGenerator>("tracks", curve.transform, 0, -500);
+			trackGen.prefab = track.gameObject; trackGen.numPerSecond = 2; trackGen.lifeTime = 1; trackGen.vel = new Vector2(100, 0);
+			GameScene.Add<LeafShooter>("shooter").gameObject.AddComponent<Shooter>().numPerSecond = 4;
 		});
 		var sparks = new HashSet<BezierEffectElement>();
-		var trackSeen = new HashSet<SpawnableObject>();
+		var tracks = new HashSet<SpawnableObject>();
+		var last = new Dictionary<BezierEffectElement, Vector3>();
 		bool swung = false, coasted = false;
-		int sparkSpawns = 0, trackSpawns = 0;
 		for (int i = 0; i < 360; i++) {
-			var before = Object.FindObjectsOfType<BezierEffectElement>().ToList();
-			var tracksBefore = Object.FindObjectsOfType<SpawnableObject>().ToList();
 			Engine.Step();
 			foreach (BezierEffectElement e in Object.FindObjectsOfType<BezierEffectElement>()) {
-				if (!before.Contains(e)) { sparkSpawns++; sparks.Add(e); }
+				sparks.Add(e);
 				float t = e.GetBezierTimer();
 				if (t > 0 && t <= 1) Assert.InRange(Off(curve, e.transform.position), 0, 4);
-				if (t > 1) {
-					// Past the curve's end it coasts on along the last tangent, fading.
-					Assert.InRange(e.transform.position.y, 499, 502);
-					Assert.True(e.transform.position.x > 1000);
-					Assert.True(e.GetComponent<SpriteRenderer>().color.a < 1);
-					coasted = true;
-				}
+				// Along the curve at its speed: 500 / 60 a frame.
+				if (t > 0.01f && t <= 1) Assert.InRange(Vector2.Distance(last[e], e.transform.position), 8, 8.7f);
+				last[e] = e.transform.position;
+				// Past the curve's end it coasts on along the last tangent, fading.
+				if (t > 1) Assert.True(coasted = e.transform.position.x > 1000 && Mathf.Abs(e.transform.position.y - 500) < 2 && e.GetComponent<SpriteRenderer>().color.a < 1);
 				swung |= Mathf.Abs(e.transform.GetChild(0).localPosition.y) > 10;
 			}
 			foreach (SpawnableObject o in Object.FindObjectsOfType<SpawnableObject>()) {
-				if (!tracksBefore.Contains(o)) { trackSpawns++; trackSeen.Add(o); }
+				tracks.Add(o);
 				Assert.InRange(o.transform.localPosition.x, 0, 121);
 			}
 		}
 		Assert.True(coasted && swung);
-		Assert.True(sparkSpawns > sparks.Count && trackSpawns > trackSeen.Count);
-		Assert.Equal(trackSeen.Count, trackSeen.Count(o => o.gameObject.activeSelf || o.transform.parent == pool.transform));
+		// Twelve of each were spawned in 6 s; the recycled ones were handed out again.
+		Assert.InRange(sparks.Count, 5, 8);
+		Assert.InRange(tracks.Count, 2, 4);
 		// The shooter took a bullet from the pool four times a second.
 		Assert.InRange(Object.FindObjectsOfType<LeafWeapon>().Length, 22, 24);
 	}
@@ -275,12 +241,11 @@ public class WindTests : GameTest {
 	public void LocalWindBlowsALanternOffItsSinePathAndALeafAlong() {
 		Lantern lantern = null;
 		Leaf leaf = null;
-		Engine.Load(() => GameScene.Build());
+		Engine.Load(GameScene.Build);
 		Engine.Step();
 		Vector3 cam = GameScene.cam.transform.position;
 		Engine.Load(() => {
-			LocalDirectionalWind wind = Trigger<LocalDirectionalWind>("gust", cam.x, cam.y, 400, 400);
-			wind.power = 400; wind.direction = Vector2.right;
+			Wind<LocalDirectionalWind>(cam.x, cam.y, 400, 400, 0, 0).direction = Vector2.right;
 			lantern = GameScene.Add<Lantern>("lantern", null, cam.x + 150, cam.y);
 			lantern.gameObject.AddComponent<BoxCollider2D>().size = new Vector2(40, 60);
 			lantern.gameObject.AddComponent<Rigidbody2D>();

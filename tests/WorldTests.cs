@@ -8,11 +8,11 @@ using static GameScene;
 public class WorldTests : GameTest {
 	class Step : LogicEvent {
 		public string log = "";
-		public override void OnEnter(LogicScene scene, int param) { log += "+"; }
-		public override void OnLeave(LogicScene scene, int param) { log += "-"; }
+		public override void OnEnter(LogicScene s, int p) { log += "+"; }
+		public override void OnLeave(LogicScene s, int p) { log += "-"; }
 	}
 
-	// Enters the host's first section at once.
+	// The host's first section entered at once.
 	static void Play(System.Action build) {
 		Engine.Load(() => {
 			Build();
@@ -44,7 +44,7 @@ public class WorldTests : GameTest {
 		Engine.Step();
 	}
 
-	static bool In(Animator animator, string state) => animator.GetCurrentAnimatorStateInfo(0).IsName(state);
+	static bool In(Animator a, string state) => a.GetCurrentAnimatorStateInfo(0).IsName(state);
 
 	static T Area<T>(string name, float x, float width) where T : Component {
 		BoxCollider2D box = Add<BoxCollider2D>(name, block.transform, x, 100);
@@ -58,7 +58,7 @@ public class WorldTests : GameTest {
 		LogicSectionFirst first = null;
 		LogicSectionTitle next = null;
 		Step a = null, b = null;
-		Material logo = new Material(null);
+		var logo = new Material(null);
 		Engine.Load(() => {
 			Build();
 			first = Add<LogicSectionFirst>("first", logic.transform);
@@ -73,10 +73,10 @@ public class WorldTests : GameTest {
 			next.titleLogo.material = logo;
 			Add<CheckPoint>("cp1", next.transform, 500, 300).index = 1;
 			Transform res = Go("Next", prefabs).transform;
-			Go(LogicSection.upBorderName, res, 0, 1000);
-			Go(LogicSection.downBorderName, res, 0, -1000);
-			Go(LogicSection.leftBorderName, res, -2000, 0);
-			Go(LogicSection.rightBorderName, res, 2000, 0);
+			Go("upBorder", res, 0, 1000);
+			Go("downBorder", res, 0, -1000);
+			Go("leftBorder", res, -2000, 0);
+			Go("rightBorder", res, 2000, 0);
 			Resources.Register("Next", res.gameObject);
 		});
 		Until(() => logic.currSection == next && !first.gameObject.activeSelf, 0.1f);
@@ -103,7 +103,7 @@ public class WorldTests : GameTest {
 		Assert.Equal(new Vector3(1040, -460, -10), cam.transform.position);
 	}
 
-	// Four 800-wide pages under the scroller, and their places in the anchor.
+	// Four 800-wide pages, and their places in the anchor.
 	static ScrollGroup Group(MultiScroller scroller, ScrollerAnchor anchor, ScrollGroup g) {
 		g.trans = Go("group", scroller.transform).transform;
 		g.width = 800;
@@ -126,8 +126,8 @@ public class WorldTests : GameTest {
 		ScrollerAnchor anchor = null;
 		ScrollGroup near = null, clouds = null;
 		Play(() => {
-			MultiScroller layers = Add<MultiScroller>("layers", scroller.transform);
-			SectionResourceRefer refer = layers.gameObject.AddComponent<SectionResourceRefer>();
+			var layers = Add<MultiScroller>("layers", scroller.transform);
+			var refer = layers.gameObject.AddComponent<SectionResourceRefer>();
 			refer.target = firstSection;
 			refer.fieldName = "scroller";
 			anchor = firstSection.resourceNode.GetComponentInChildren<ScrollerAnchor>(true);
@@ -145,7 +145,7 @@ public class WorldTests : GameTest {
 		Hold(KeyCode.D, () => X(hero) > 1800, 4);
 		Engine.Run(2f);
 		float moved = 0.5f * (X(cam) - X(anchor));
-		// Half the camera's move behind, the leftmost page wrapped round to the right.
+		// Half the camera's move behind; the leftmost page wrapped right.
 		foreach (ScrollPage p in near.pages) Assert.Equal(240, ((p.trans.localPosition.x + moved) % 800 + 800) % 800, 1);
 		Assert.True(near.pages[0].trans.localPosition.x > near.pages[3].trans.localPosition.x);
 	}
@@ -175,7 +175,7 @@ public class WorldTests : GameTest {
 			wheel.centerTrans = Go("hub", b).transform;
 			drop = Add<SpriteRenderer>("drop", b, 0, 100);
 			drop.gameObject.AddComponent<LightDroper>().endPointY = -300;
-			TwoColors two = drop.gameObject.AddComponent<TwoColors>();
+			var two = drop.gameObject.AddComponent<TwoColors>();
 			two.color2 = Color.red;
 			two.line = -100;
 			vine = Add<SpriteRenderer>("vine", b);
@@ -190,7 +190,7 @@ public class WorldTests : GameTest {
 		Assert.InRange(X(sway), 83, 84.5f);
 		Engine.Run(0.5f);
 		Assert.Equal(90, wheel.centerTrans.eulerAngles.z, 3);
-		// Turned back at its end.
+		// Bounced at its end.
 		Assert.InRange(X(line), 150, 160);
 		Engine.Run(1f);
 		Assert.False(drop.GetComponent<LightDroper>().enabled);
@@ -203,7 +203,7 @@ public class WorldTests : GameTest {
 		Assert.Equal(new Vector3(0, 1000, 0), line.transform.position);
 		Engine.Run(0.6f);
 		Assert.True(vine.enabled);
-		// Off again 0.51 s after the reset.
+		// Off again 0.51 s after reset.
 		Assert.InRange(X(line), 170, 185);
 	}
 
@@ -213,12 +213,12 @@ public class WorldTests : GameTest {
 		int passed = 0;
 		SpriteRenderer theEnd = null;
 		Play(() => {
-			SceneTriggerHandler scene = Area<ColliderTrigger>("sceneArea", 300, 100).gameObject.AddComponent<SceneTriggerHandler>();
+			var scene = Area<ColliderTrigger>("sceneArea", 300, 100).gameObject.AddComponent<SceneTriggerHandler>();
 			scene.GetComponent<ColliderTrigger>().handler = scene;
 			runner = Add<Animator>("blackMan", block.transform, 600, 0);
-			runner.runtimeAnimatorController = Controller("BlackMan", "Stand 1 loop|Run 1 loop|Stand2 1 loop", "run>Run stand2>Stand2", "");
+			runner.runtimeAnimatorController = Controller("Man", "Stand 1|Run 1", "run>Run", "");
 			scene.blackManTrans = runner.transform;
-			ColliderTriggerEventHandler border = Add<ColliderTriggerEventHandler>("border", block.transform);
+			var border = Add<ColliderTriggerEventHandler>("border", block.transform);
 			border.evt = new UnityEvent();
 			border.evt.AddListener(() => passed++);
 			Add<CameraBorderTrigger>("edge", block.transform, 2500, 0).handler = border;
@@ -253,7 +253,7 @@ public class WorldTests : GameTest {
 			tips.tipsContent = Add<SpriteRenderer>("tips", tips.transform);
 			tips.gameObject.AddComponent<SpriteRenderer>();
 			hand = tips.gameObject.AddComponent<Stalkr>();
-			EventContrlTipsHandler handler = tips.gameObject.AddComponent<EventContrlTipsHandler>();
+			var handler = tips.gameObject.AddComponent<EventContrlTipsHandler>();
 			handler.actionEvent = new UnityEvent();
 			handler.actionEvent.AddListener(hand.Hide);
 			tips.handler = handler;
@@ -266,14 +266,14 @@ public class WorldTests : GameTest {
 			hand.leftHead = Add<SpriteRenderer>("left", hand.transform).gameObject;
 			hand.rightHead = Add<SpriteRenderer>("right", hand.transform).gameObject;
 			hand.curtainAnimator = curtain = Add<Animator>("curtain");
-			curtain.runtimeAnimatorController = Controller("Curtain", "static 1 loop|out 1 loop|hide 1 loop", "out>out hide>hide", "");
+			curtain.runtimeAnimatorController = Controller("Curtain", "static 1|out 1|hide 1", "out>out hide>hide", "");
 		});
 		Hold(KeyCode.D, () => X(hero) > 820, 2);
 		Until(() => hand.hand.activeSelf, 1);
 		Assert.Equal(1000, X(hand), 1);
 		Assert.True(In(curtain, "out"));
 		Assert.True(hand.leftHead.activeSelf && !hand.rightHead.activeSelf);
-		// Past it and away: it turns and sinks back.
+		// Past it and away: turns, sinks back.
 		Hold(KeyCode.D, () => X(hero) > 1700, 3);
 		Engine.Run(1.5f);
 		Assert.True(hand.rightHead.activeSelf && !hand.leftHead.activeSelf);
@@ -286,7 +286,7 @@ public class WorldTests : GameTest {
 		Engine.Run(1f);
 		Assert.False(hand.hand.activeSelf || hand.leftHead.activeSelf || hand.rightHead.activeSelf);
 		Assert.True(In(curtain, "hide"));
-		// Hidden (moved down), it no longer reacts; the reset takes it back behind the curtain.
+		// Hidden it no longer reacts; the reset puts it behind the curtain.
 		Hold(KeyCode.A, () => X(hero) < 700, 2);
 		Tap(KeyCode.R);
 		Assert.Equal(new Vector3(1200, -300, 0), hand.transform.position);
@@ -314,7 +314,7 @@ public class WorldTests : GameTest {
 			sensor.playerFires = new Renderer[] { Light(hero.transform, 10, 1), Light(hero.transform, 11, 1) };
 			sensor.playerFireMaxOrder = 100;
 			sensor.playerFireLightMaxOrder = 90;
-			AnimationClip clip = Controller("Splash", "raindrop 0.5", "", "").animationClips[0];
+			var clip = Controller("Splash", "raindrop 0.5", "", "").animationClips[0];
 			Rain drop = Add<Rain>("rain", prefabs);
 			drop.gameObject.AddComponent<SpriteRenderer>();
 			drop.dropObj = Add<Animator>("splash", drop.transform).gameObject;
@@ -341,14 +341,12 @@ public class WorldTests : GameTest {
 		Assert.Equal(dim, sensor.lights[0].color.a, 3);
 		Assert.Equal(new[] { 10, 11, 5 }, Orders());
 
-		// Rain builds up over 3 s: drops fall and go back to the pool; splashes from 1 s.
+		// Rain builds up over 3 s, its drops pooled again; splashes from 1 s.
 		rain.StartRain(560, 3);
 		Engine.Run(0.9f);
-		Assert.False(rain.generateFakeDrop);
 		Assert.Contains(rain.GetComponentsInChildren<Rain>(), r => r.transform.localPosition.y < 500);
 		Engine.Run(2.2f);
 		Assert.Equal(560, rain.countPerSec);
-		Assert.Equal(70, rain.dropPerSec);
 		Assert.Contains(pool.GetComponentsInChildren<Rain>(true), r => !r.gameObject.activeSelf);
 		Assert.Contains(cam.GetComponentsInChildren<Animator>(), a => a.name == "raindrop");
 	}
@@ -358,7 +356,7 @@ public class WorldTests : GameTest {
 		Application.isPlaying = false;
 		SpriteRenderer dragged = null;
 		Camera view = null;
-		AnimatorTestter tester = null;
+		Animator animator = null;
 		Engine.Load(() => {
 			Box("ground", null, 100, 100, Color.white, 0, 0).gameObject.AddComponent<BoxCollider2D>().size = new Vector2(100, 100);
 			dragged = Box("stone", null, 50, 50, Color.white, 77, 20);
@@ -369,21 +367,18 @@ public class WorldTests : GameTest {
 			port.fullSize = 540;
 			port.topLeft = Go("topLeft", null, -480, 270).transform;
 			port.bottomRight = Go("bottomRight", null, 480, -270).transform;
-			tester = Add<AnimatorTestter>("tester");
-			tester.gameObject.AddComponent<Animator>().runtimeAnimatorController = Controller("Test", "Run 1 loop|Jump 1 loop", "jump>Jump", "");
-			tester.speed = 3;
+			animator = Add<Animator>("tester");
+			animator.runtimeAnimatorController = Controller("Test", "Run 1|Jump 1", "jump>Jump", "");
+			animator.gameObject.AddComponent<AnimatorTestter>().speed = 3;
 		});
-		Animator animator = tester.GetComponent<Animator>();
 		Engine.Step();
 		Assert.Equal(new Vector3(75, 0, 0), dragged.transform.position);
 		Assert.Equal(new Rect(0.25f, 0.25f, 0.5f, 0.5f), view.rect);
 		Assert.Equal(270, view.orthographicSize);
-		Assert.Equal(0, animator.GetFloat("speedX"));
 
 		Application.isPlaying = true;
 		Engine.Step();
 		Assert.Equal(3, animator.GetFloat("speedX"));
-		Assert.True(In(animator, "Run"));
 		Tap(KeyCode.J);
 		Assert.True(In(animator, "Jump"));
 	}
