@@ -7,15 +7,10 @@ using Xunit;
 public class DialogueTests : GameTest {
 	// The host's scene, started at its first section without the wake-up intro, plus the job's objects.
 	static void Scene(System.Action more = null, float settle = 2.5f) {
-		Engine.Load(() => {
-			GameScene.Build();
-			GameScene.title.isFirst = false;
-			GameScene.firstSection.isFirst = true;
-			GameScene.firstSection.firstBlock = null;
+		InFirstSection(() => {
 			GameScene.sleeper.gameObject.SetActive(false);
 			if (more != null) more();
-		});
-		Engine.Run(settle);
+		}, settle);
 	}
 
 	// The NPC under its track proxy in the first block, walking its SWS track at 100 a second.
@@ -55,13 +50,6 @@ public class DialogueTests : GameTest {
 	}
 
 	static string Said { get { return ((OtherTalkbox)GameScene.talkr.otherBox).text.text; } }
-
-	static void Tap(KeyCode key) {
-		Input.Press(key);
-		Engine.Step();
-		Input.Release(key);
-		Engine.Step();
-	}
 
 	[Fact]
 	public void TalkShowsPagesWaitsForJAndCloses() {

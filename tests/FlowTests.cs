@@ -21,22 +21,6 @@ public class FlowTests : GameTest {
 		Assert.Equal(-30.5f, pos.y, 3);
 	}
 
-	// Runs frames, at least one, until done; fails after max seconds.
-	internal static void Until(Func<bool> done, float max) {
-		for (float t = 0; t < max; t += Engine.frameTime) {
-			Engine.Step();
-			if (done()) return;
-		}
-		Assert.Fail("timed out");
-	}
-
-	internal static void Tap(KeyCode key) {
-		Input.Press(key);
-		Engine.Step();
-		Input.Release(key);
-		Engine.Step();
-	}
-
 	// A key once the logo is in, then the three wake-up presses, each once the previous step is done.
 	internal static void ToPlay() {
 		Until(() => GameScene.title.logo.color.a >= 1, 12);

@@ -6,25 +6,7 @@ using static GameScene;
 
 // Hazards and the boss (JOBS.md 18-19): the host's hero and section, the job's objects in its block.
 public class HazardTests : GameTest {
-	// Enters the host's first section at once (no title, no wake-up), with the job's objects built
-	// into its block, so that the block's reset on the hero's death reaches them.
-	static void Play(System.Action build) {
-		Engine.Load(() => {
-			Build();
-			title.isFirst = false;
-			firstSection.isFirst = true;
-			firstSection.firstBlock = null;
-			build();
-		});
-		Engine.Run(0.5f);
-	}
-
 	static string Deaths => hero.deathCountText.text;
-
-	static void Until(System.Func<bool> done, float seconds = 5) {
-		for (int i = 0; i < seconds * 60 && !done(); i++) Engine.Step();
-		Assert.True(done());
-	}
 
 	static T Trigger<T>(string name, Transform parent, float x, float y, float w, float h, string tag = "Untagged") where T : Component {
 		T c = Add<T>(name, parent, x, y);
@@ -66,7 +48,7 @@ public class HazardTests : GameTest {
 		float Alpha(Component c) => c.GetComponent<SpriteRenderer>().color.a;
 		FireLauncher track = null, ring = null;
 		FireContainer container = null;
-		Play(() => {
+		InFirstSection(() => {
 			Pool();
 			track = Tracker();
 			track.startDelay = 0.5f;
@@ -124,7 +106,7 @@ public class HazardTests : GameTest {
 	public void FireAttackableIsBrokenByLauncherFireAndBackOnReset() {
 		FireAttackable door = null;
 		GameObject piece = null;
-		Play(() => {
+		InFirstSection(() => {
 			Pool();
 			Tracker();
 			door = Trigger<FireAttackable>("thornDoor", block.transform, 0, 400, 200, 40);
@@ -149,7 +131,7 @@ public class HazardTests : GameTest {
 
 	[Fact]
 	public void HeatPlatformShowsTheTimeLeftAndOverheatKills() {
-		Play(() => {
+		InFirstSection(() => {
 			Trigger<HeatPlatform>("heat", block.transform, 0, 0, 200, 40).heatTime = 1;
 			hero.remainTimeTextMesh = Add<TextMesh>("remain", hero.transform, 0, 250);
 		});
@@ -163,7 +145,7 @@ public class HazardTests : GameTest {
 	[Fact]
 	public void DustStormCyclesAndKillsTheHeroInsideWhileActive() {
 		LocalDustStorm storm = null;
-		Play(() => {
+		InFirstSection(() => {
 			storm = Trigger<LocalDustStorm>("storm", block.transform, 1500, 100, 2400, 400);
 			storm.gameObject.AddComponent<SpriteRenderer>();
 			storm.ps = Add<ParticleSystem>("dust", storm.transform);
@@ -194,7 +176,7 @@ public class HazardTests : GameTest {
 	[Fact]
 	public void GearKillsTheHeroAndItsDotsFlyToHim() {
 		HurtableDotsGetter gear = null;
-		Play(() => {
+		InFirstSection(() => {
 			gear = Trigger<HurtableDotsGetter>("gear", block.transform, 300, 90, 60, 60, "Gear");
 			gear.dotsParticleSystem = Add<ParticleSystem>("dots", gear.transform);
 			hero.gameObject.AddComponent<ParticleSystemAttractor>();
@@ -217,7 +199,7 @@ public class HazardTests : GameTest {
 	public void BossStartsOnTheHeroDropsPillarsThenThreeAtOnceAndResets() {
 		Transform[] Clones(string name) => Object.FindObjectsOfType<Transform>().Where(t => t.name == name + "(Clone)").ToArray();
 		BoxCollider2D transit = null;
-		Play(() => {
+		InFirstSection(() => {
 			BossEP1 boss = Add<BossEP1>("boss", block.transform);
 			boss.bossRoomTrans = Go("bossRoom", boss.transform).transform;
 			boss.prepareRootTrans = Go("sun", boss.transform, 0, 1000).transform;

@@ -21,20 +21,6 @@ public class HeroTests : GameTest {
 		Assert.True(logic.IsStartPlay);
 	}
 
-	static void Tap(KeyCode key) {
-		Input.Press(key);
-		Engine.Step();
-		Input.Release(key);
-		Engine.Step();
-	}
-
-	static void Until(Func<bool> done, float max) {
-		for (float t = 0; !done(); t += Engine.frameTime) {
-			Assert.True(t < max, "timed out");
-			Engine.Step();
-		}
-	}
-
 	static BoxCollider2D Solid(string tag, float x, float y, float w, float h) {
 		BoxCollider2D box = Add<BoxCollider2D>(tag, block.transform, x, y);
 		box.tag = tag;

@@ -18,16 +18,11 @@ public class LanternTests : GameTest {
 	// The host's scene started in its first section (no title, no wake-up), the job's objects in
 	// its block; the hero stands at x 0.
 	static void Play(Action build) {
-		Engine.Load(() => {
-			Build();
-			title.isFirst = false;
-			firstSection.isFirst = true;
-			firstSection.firstBlock = null;
+		InFirstSection(() => {
 			sleeper.gameObject.SetActive(false);
 			Add<ObjectPool>("ObjectPool").objectPrefabs = new GameObject[0];
 			build();
-		});
-		Engine.Run(1f);
+		}, 1f);
 	}
 
 	static T Lamp<T>(string name, float x, float y) where T : Attackable {
@@ -135,13 +130,6 @@ public class LanternTests : GameTest {
 		fire.gameObject.AddComponent<BoxCollider2D>().isTrigger = true;
 		fire.gameObject.AddComponent<Rigidbody2D>();
 		ObjectPool.instance.objectPrefabs = new[] { leaves.prefab, fire.gameObject };
-	}
-
-	static void Tap(KeyCode key) {
-		Input.Press(key);
-		Engine.Step();
-		Input.Release(key);
-		Engine.Step();
 	}
 
 	// J to jump, then J every 0.2 s: each near the top of a flight, in reach of the lantern.

@@ -12,36 +12,12 @@ public class WorldTests : GameTest {
 		public override void OnLeave(LogicScene s, int p) { log += "-"; }
 	}
 
-	// The host's first section entered at once.
-	static void Play(System.Action build) {
-		Engine.Load(() => {
-			Build();
-			title.isFirst = false;
-			firstSection.isFirst = true;
-			firstSection.firstBlock = null;
-			build();
-		});
-		Engine.Run(0.5f);
-	}
-
 	static float X(Component c) => c.transform.position.x;
-
-	static void Until(System.Func<bool> done, float seconds) {
-		for (int i = 0; i < seconds * 60 && !done(); i++) Engine.Step();
-		Assert.True(done());
-	}
 
 	static void Hold(KeyCode key, System.Func<bool> until, float seconds) {
 		Input.Press(key);
 		Until(until, seconds);
 		Input.Release(key);
-	}
-
-	static void Tap(KeyCode key) {
-		Input.Press(key);
-		Engine.Step();
-		Input.Release(key);
-		Engine.Step();
 	}
 
 	static bool In(Animator a, string state) => a.GetCurrentAnimatorStateInfo(0).IsName(state);
@@ -125,7 +101,7 @@ public class WorldTests : GameTest {
 	public void ScrollerGroupsFollowTheCameraOrScrollWrapAndClamp() {
 		ScrollerAnchor anchor = null;
 		ScrollGroup near = null, clouds = null;
-		Play(() => {
+		InFirstSection(() => {
 			var layers = Add<MultiScroller>("layers", scroller.transform);
 			var refer = layers.gameObject.AddComponent<SectionResourceRefer>();
 			refer.target = firstSection;
@@ -157,7 +133,7 @@ public class WorldTests : GameTest {
 		BezierPathMove line = null;
 		MoveCircle wheel = null;
 		SpriteRenderer drop = null, vine = null;
-		Play(() => {
+		InFirstSection(() => {
 			Transform b = block.transform;
 			orbit = Add<SinMove>("orbit", b, 1100, 500);
 			orbit.autoRotate = true;
@@ -212,7 +188,7 @@ public class WorldTests : GameTest {
 		Animator runner = null;
 		int passed = 0;
 		SpriteRenderer theEnd = null;
-		Play(() => {
+		InFirstSection(() => {
 			var scene = Area<ColliderTrigger>("sceneArea", 300, 100).gameObject.AddComponent<SceneTriggerHandler>();
 			scene.GetComponent<ColliderTrigger>().handler = scene;
 			runner = Add<Animator>("blackMan", block.transform, 600, 0);
@@ -247,7 +223,7 @@ public class WorldTests : GameTest {
 	public void CurtainHandComesOutFollowsHidesAndResets() {
 		Stalkr hand = null;
 		Animator curtain = null;
-		Play(() => {
+		InFirstSection(() => {
 			ControlTips tips = Area<ControlTips>("hand", 1200, 600);
 			tips.tag = "ControlTips";
 			tips.tipsContent = Add<SpriteRenderer>("tips", tips.transform);
@@ -306,7 +282,7 @@ public class WorldTests : GameTest {
 		RainMgr rain = null;
 		ObjectPool pool = null;
 		const float dim = 0.078431375f;
-		Play(() => {
+		InFirstSection(() => {
 			sensor = Area<LightSensor>("sensor", 600, 200);
 			sensor.duration = 1;
 			sensor.lights = new[] { Light(block.transform, 0, dim) };
