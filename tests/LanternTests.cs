@@ -247,8 +247,10 @@ public class LanternTests : GameTest {
 	}
 
 	[Fact]
-	public void TheFireContainerCatchesLauncherFireAndAStrikeLaunchesItUp() {
+	public void TheFireContainerCatchesLauncherFireAndAStrikeLaunchesItUpThenCoolsDown() {
 		Play(() => World(false));
+		container.needCooldown = true;
+		container.cooldownTime = 1;
 		FireLuancherFire caught = UnityEngine.Object.FindObjectOfType<FireLuancherFire>();
 		Assert.Equal(container.transform, caught.transform.parent);
 		Assert.Equal(container.transform.position, caught.transform.position);
@@ -261,7 +263,10 @@ public class LanternTests : GameTest {
 		Vector3 at = caught.transform.position;
 		Engine.Step();
 		Assert.Equal(at + new Vector3(0, 1000 / 60f, 0), caught.transform.position);
-		Assert.True(container.Available());
+		// Retracted for the cooldown plus the 1 s extend, then open again.
+		Assert.False(container.Available() || container.GetComponent<BoxCollider2D>().enabled);
+		Engine.Run(2f);
+		Assert.True(container.Available() && container.GetComponent<BoxCollider2D>().enabled);
 	}
 
 	[Fact]

@@ -60,7 +60,9 @@ namespace UnityEngine {
 			return all.Where(c => c.isActiveAndEnabled).ToList();
 		}
 
-		// Enter on the first overlapping frame, Stay on the next ones, Exit once apart, disabled or destroyed.
+		// Enter on the first overlapping frame, Stay on the next ones, Exit once apart, deactivated or
+		// destroyed. A collider switched off leaves its pairs without an Exit, as in the Unity 5 the game
+		// was made for (FireContainer's cooldown keeps its caught fire through it).
 		static void SendTriggers() {
 			var now = new HashSet<(Collider2D, Collider2D)>();
 			List<Collider2D> live = Live();
@@ -80,7 +82,7 @@ namespace UnityEngine {
 			HashSet<(Collider2D, Collider2D)> old = pairs;
 			pairs = now;
 			foreach (var (a, b) in old) {
-				if (now.Contains((a, b))) continue;
+				if (now.Contains((a, b)) || a != null && b != null && (!a.enabled || !b.enabled)) continue;
 				if (a != null) a.gameObject.SendMessage("OnTriggerExit2D", b, SendMessageOptions.DontRequireReceiver);
 				if (b != null) b.gameObject.SendMessage("OnTriggerExit2D", a, SendMessageOptions.DontRequireReceiver);
 			}
