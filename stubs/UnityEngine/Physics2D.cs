@@ -61,8 +61,8 @@ namespace UnityEngine {
 		}
 
 		// Enter on the first overlapping frame, Stay on the next ones, Exit once apart, deactivated or
-		// destroyed. A collider switched off leaves its pairs without an Exit, as in the Unity 5 the game
-		// was made for (FireContainer's cooldown keeps its caught fire through it).
+		// destroyed. A collider switched off leaves its pairs without an Exit, as in the engine
+		// version the game was written for (FireContainer's cooldown keeps its caught fire through it).
 		static void SendTriggers() {
 			var now = new HashSet<(Collider2D, Collider2D)>();
 			List<Collider2D> live = Live();
