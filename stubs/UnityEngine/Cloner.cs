@@ -17,13 +17,12 @@ namespace UnityEngine {
 			return original is GameObject ? copy : copy.GetComponent(original.GetType());
 		}
 
-		internal static GameObject Clone(GameObject original, Transform parent, Vector3? position = null, Quaternion? rotation = null) {
+		internal static GameObject Clone(GameObject original, Vector3? position = null, Quaternion? rotation = null) {
 			var map = new Dictionary<object, object>();
 			GameObject copy = null;
 			Engine.Load(() => {
 				copy = Copy(original, map);
 				copy.name = original.name + "(Clone)";
-				copy.transform.SetParent(parent, false);
 				if (position.HasValue) copy.transform.position = position.Value;
 				if (rotation.HasValue) copy.transform.rotation = rotation.Value;
 				foreach (var pair in map.ToArray())
@@ -55,7 +54,7 @@ namespace UnityEngine {
 			if (source is Behaviour b) ((Behaviour)target).enabled = b.enabled;
 			for (Type t = source.GetType(); t != typeof(Behaviour) && t != typeof(Component) && t != typeof(MonoBehaviour); t = t.BaseType) {
 				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)) {
-					if (script && (f.IsInitOnly || f.IsNotSerialized || (!f.IsPublic && !f.IsDefined(typeof(SerializeField))) || !Serialized(f.FieldType))) continue;
+					if (script && !Serialized(f)) continue;
 					if (t == typeof(Transform) && (f.Name == "parentTr" || f.Name == "children")) continue;
 					f.SetValue(target, Value(f.GetValue(source), map, script));
 				}
@@ -69,7 +68,7 @@ namespace UnityEngine {
 			for (Type t = target.GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType) {
 				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)) {
 					Type ft = f.FieldType;
-					if (f.GetValue(target) != null || f.IsInitOnly || f.IsNotSerialized || (!f.IsPublic && !f.IsDefined(typeof(SerializeField))) || !Serialized(ft) || typeof(Object).IsAssignableFrom(ft)) continue;
+					if (f.GetValue(target) != null || !Serialized(f) || typeof(Object).IsAssignableFrom(ft)) continue;
 					if (ft == typeof(string)) f.SetValue(target, "");
 					else if (ft.IsArray) f.SetValue(target, Array.CreateInstance(ft.GetElementType(), 0));
 					else if (!ft.IsValueType && ft.GetConstructor(Type.EmptyTypes) != null) {
@@ -79,6 +78,11 @@ namespace UnityEngine {
 					}
 				}
 			}
+		}
+
+		// A script field Unity serializes: public or [SerializeField], writable, of a serialized type.
+		static bool Serialized(FieldInfo f) {
+			return !f.IsInitOnly && !f.IsNotSerialized && (f.IsPublic || f.IsDefined(typeof(SerializeField))) && Serialized(f.FieldType);
 		}
 
 		static bool Serialized(Type t) {

@@ -7,7 +7,6 @@ using System.Reflection;
 
 namespace UnityEngine {
 	public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
-	public enum Space { World, Self }
 
 	public class Object {
 		static int nextId;
@@ -38,15 +37,9 @@ namespace UnityEngine {
 		}
 
 		public static T Instantiate<T>(T original) where T : Object { return (T)Instantiate((Object)original); }
-		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object { return (T)Instantiate((Object)original, position, rotation); }
-		public static T Instantiate<T>(T original, Transform parent) where T : Object {
-			GameObject go = Cloner.Clone(Cloner.GoOf(original), parent);
-			return (T)Cloner.Same(original, go);
-		}
-		public static Object Instantiate(Object original) { return Cloner.Same(original, Cloner.Clone(Cloner.GoOf(original), null)); }
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) {
-			GameObject go = Cloner.Clone(Cloner.GoOf(original), null, position, rotation);
-			return Cloner.Same(original, go);
+		public static Object Instantiate(Object original) { return Cloner.Same(original, Cloner.Clone(Cloner.GoOf(original))); }
+		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object {
+			return (T)Cloner.Same(original, Cloner.Clone(Cloner.GoOf(original), position, rotation));
 		}
 
 		public static Object FindObjectOfType(Type type) { return Engine.Find(type).FirstOrDefault(); }
@@ -62,7 +55,6 @@ namespace UnityEngine {
 		public string tag = "Untagged";
 		public int layer;
 
-		public GameObject() : this(null) { }
 		public GameObject(string name) {
 			this.name = name ?? "New Game Object";
 			tr = new Transform();
@@ -106,9 +98,7 @@ namespace UnityEngine {
 
 		public Component GetComponent(Type type) { return components.FirstOrDefault(c => type.IsInstanceOfType(c) && !c.destroyed); }
 		public T GetComponent<T>() { return (T)(object)GetComponent(typeof(T)); }
-		public Component GetComponent(string type) { return components.FirstOrDefault(c => c.GetType().Name == type && !c.destroyed); }
 		public Component[] GetComponents(Type type) { return components.Where(c => type.IsInstanceOfType(c) && !c.destroyed).ToArray(); }
-		public T[] GetComponents<T>() { return GetComponents(typeof(T)).Cast<T>().ToArray(); }
 
 		internal IEnumerable<GameObject> Tree(bool includeInactive) {
 			if (!includeInactive && !activeInHierarchy) yield break;
@@ -154,14 +144,10 @@ namespace UnityEngine {
 
 		public Component GetComponent(Type type) { return gameObject.GetComponent(type); }
 		public T GetComponent<T>() { return gameObject.GetComponent<T>(); }
-		public Component GetComponent(string type) { return gameObject.GetComponent(type); }
-		public Component[] GetComponents(Type type) { return gameObject.GetComponents(type); }
-		public T[] GetComponents<T>() { return gameObject.GetComponents<T>(); }
 		public Component GetComponentInChildren(Type type, bool includeInactive = false) { return gameObject.GetComponentInChildren(type, includeInactive); }
 		public T GetComponentInChildren<T>(bool includeInactive = false) { return gameObject.GetComponentInChildren<T>(includeInactive); }
 		public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) { return gameObject.GetComponentsInChildren(type, includeInactive); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return gameObject.GetComponentsInChildren<T>(includeInactive); }
-		public Component GetComponentInParent(Type type) { return gameObject.GetComponentInParent(type); }
 		public T GetComponentInParent<T>() { return gameObject.GetComponentInParent<T>(); }
 		public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) { gameObject.SendMessage(methodName, value, options); }
 	}
@@ -233,7 +219,6 @@ namespace UnityEngine {
 			set { localRotation = parentTr == null ? value : Quaternion.Inverse(parentTr.rotation) * value; }
 		}
 		public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
-		public Vector3 localEulerAngles { get { return localRotation.eulerAngles; } set { localRotation = Quaternion.Euler(value); } }
 		public Vector3 lossyScale { get { return parentTr == null ? localScale : Vector3.Scale(parentTr.lossyScale, localScale); } }
 		public Vector3 right { get { return rotation * Vector3.right; } set { rotation = Quaternion.FromToRotation(Vector3.right, value); } }
 		public Vector3 up { get { return rotation * Vector3.up; } }
@@ -248,16 +233,9 @@ namespace UnityEngine {
 			local = Quaternion.Inverse(localRotation) * local;
 			return new Vector3(Div(local.x, localScale.x), Div(local.y, localScale.y), Div(local.z, localScale.z));
 		}
-		public void Translate(Vector3 translation, Space relativeTo = Space.Self) {
-			position += relativeTo == Space.Self ? rotation * translation : translation;
-		}
-		public void Translate(float x, float y, float z) { Translate(new Vector3(x, y, z)); }
-		public void Rotate(Vector3 eulers, Space relativeTo = Space.Self) {
-			Quaternion q = Quaternion.Euler(eulers);
-			if (relativeTo == Space.Self) localRotation = localRotation * q;
-			else rotation = q * rotation;
-		}
-		public void Rotate(float x, float y, float z, Space relativeTo = Space.Self) { Rotate(new Vector3(x, y, z), relativeTo); }
+		// Both in the transform's own axes.
+		public void Translate(float x, float y, float z) { position += rotation * new Vector3(x, y, z); }
+		public void Rotate(float x, float y, float z) { localRotation = localRotation * Quaternion.Euler(x, y, z); }
 	}
 
 	public class MonoBehaviour : Behaviour {
@@ -266,20 +244,9 @@ namespace UnityEngine {
 		internal readonly List<Engine.Invocation> invokes = new List<Engine.Invocation>();
 
 		public Coroutine StartCoroutine(IEnumerator routine) { return Engine.StartCoroutine(this, routine); }
-		public Coroutine StartCoroutine(string methodName) { return StartCoroutine((IEnumerator)Engine.Method(GetType(), methodName).Invoke(this, null)); }
-		public void StopCoroutine(Coroutine routine) { if (routine != null) routine.done = true; }
-		public void StopCoroutine(IEnumerator routine) { foreach (Coroutine c in routines) if (c.Holds(routine)) c.done = true; }
-		public void StopCoroutine(string methodName) { foreach (Coroutine c in routines) if (c.method == methodName) c.done = true; }
 		public void StopAllCoroutines() { foreach (Coroutine c in routines) c.done = true; }
 
-		public void Invoke(string methodName, float time) { invokes.Add(new Engine.Invocation { method = methodName, at = Time.time + time, rate = -1f }); }
-		public void InvokeRepeating(string methodName, float time, float repeatRate) { invokes.Add(new Engine.Invocation { method = methodName, at = Time.time + time, rate = repeatRate }); }
-		public void CancelInvoke() { invokes.Clear(); }
-		public void CancelInvoke(string methodName) { invokes.RemoveAll(i => i.method == methodName); }
-		public bool IsInvoking(string methodName) { return invokes.Any(i => i.method == methodName); }
-		public bool IsInvoking() { return invokes.Count > 0; }
-
-		public static void print(object message) { Debug.Log(message); }
+		public void Invoke(string methodName, float time) { invokes.Add(new Engine.Invocation { method = methodName, at = Time.time + time }); }
 	}
 
 	[AttributeUsage(AttributeTargets.Field)] public class HideInInspector : Attribute { }

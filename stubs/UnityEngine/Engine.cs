@@ -8,7 +8,7 @@ using System.Reflection;
 
 namespace UnityEngine {
 	public static class Engine {
-		internal class Invocation { public string method; public float at, rate; }
+		internal class Invocation { public string method; public float at; }
 
 		internal static readonly List<GameObject> objects = new List<GameObject>();
 		static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
@@ -46,12 +46,7 @@ namespace UnityEngine {
 					Call(mb, "Start");
 				}
 			}
-			if (Time.timeScale > 0f) {
-				Time.inFixed = true;
-				Broadcast("FixedUpdate");
-				FixedTick?.Invoke();
-				Time.inFixed = false;
-			}
+			if (Time.timeScale > 0f) FixedTick?.Invoke();
 			Broadcast("Update");
 			foreach (MonoBehaviour mb in Live()) RunInvokes(mb);
 			foreach (MonoBehaviour mb in Live()) Resume(mb, false);
@@ -202,14 +197,13 @@ namespace UnityEngine {
 		static void RunInvokes(MonoBehaviour mb) {
 			foreach (Invocation inv in mb.invokes.ToArray()) {
 				if (mb.destroyed || inv.at > Time.time) continue;
-				if (inv.rate < 0f) mb.invokes.Remove(inv);
-				else inv.at += Mathf.Max(inv.rate, frameTime);
+				mb.invokes.Remove(inv);
 				Call(mb, inv.method);
 			}
 		}
 
 		internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine) {
-			Coroutine co = new Coroutine(owner, routine);
+			Coroutine co = new Coroutine(routine);
 			if (!owner.gameObject.activeInHierarchy) {
 				Debug.LogError("Coroutine couldn't be started because the game object '" + owner.name + "' is inactive!");
 				co.done = true;
@@ -244,21 +238,13 @@ namespace UnityEngine {
 	}
 
 	public sealed class Coroutine : YieldInstruction {
-		readonly MonoBehaviour owner;
 		readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
-		internal readonly string method;
 		internal bool done;
 		internal object waiting;
 		float resumeAt;
 		int frame;
 
-		internal Coroutine(MonoBehaviour owner, IEnumerator routine) {
-			this.owner = owner;
-			stack.Push(routine);
-			method = routine.GetType().Name.Split('>')[0].TrimStart('<');
-		}
-
-		internal bool Holds(IEnumerator routine) { return stack.Contains(routine); }
+		internal Coroutine(IEnumerator routine) { stack.Push(routine); }
 
 		internal bool Ready() {
 			if (waiting is WaitForEndOfFrame) return true;
@@ -301,16 +287,14 @@ namespace UnityEngine {
 	}
 
 	public static class Time {
-		public static float deltaTime { get { return inFixed ? fixedDeltaTime : scaledDelta; } }
+		public static float deltaTime { get { return scaledDelta; } }
 		public static float unscaledDeltaTime { get; private set; }
 		public static float smoothDeltaTime { get { return scaledDelta; } }
-		public static float fixedDeltaTime { get { return Engine.frameTime * timeScale; } }
 		public static float timeScale = 1f;
 		public static float time { get; private set; }
 		public static float unscaledTime { get; private set; }
 		public static float realtimeSinceStartup { get; private set; }
 		public static int frameCount { get; private set; }
-		internal static bool inFixed;
 		static float scaledDelta;
 
 		internal static void Advance(float dt) {

@@ -19,6 +19,12 @@ namespace UnityEngine {
 		public Vector2 c;
 		public float r;
 		public Vector2[] p;
+
+		// The corners of a box of that size around the origin.
+		internal static Vector2[] Box(Vector2 size) {
+			float x = size.x / 2, y = size.y / 2;
+			return new[] { new Vector2(-x, -y), new Vector2(x, -y), new Vector2(x, y), new Vector2(-x, y) };
+		}
 	}
 
 	public abstract class Collider2D : Behaviour {
@@ -93,8 +99,7 @@ namespace UnityEngine {
 		public Vector2 size = Vector2.one;
 
 		internal override Shape2D Shape() {
-			float x = size.x / 2, y = size.y / 2;
-			return new Shape2D { p = new[] { new Vector2(-x, -y), new Vector2(x, -y), new Vector2(x, y), new Vector2(-x, y) }.Select(v => (Vector2)transform.TransformPoint(offset + v)).ToArray() };
+			return new Shape2D { p = Shape2D.Box(size).Select(v => (Vector2)transform.TransformPoint(offset + v)).ToArray() };
 		}
 	}
 
@@ -156,8 +161,8 @@ namespace UnityEngine {
 
 		public static RaycastHit2D[] BoxCastAll(Vector2 origin, Vector2 size, float angle, Vector2 direction, float distance) {
 			Vector2 d = direction.normalized;
-			float cos = MathF.Cos(angle * Mathf.Deg2Rad), sin = MathF.Sin(angle * Mathf.Deg2Rad), x = size.x / 2, y = size.y / 2;
-			var me = new Shape2D { p = new[] { new Vector2(-x, -y), new Vector2(x, -y), new Vector2(x, y), new Vector2(-x, y) }
+			float cos = MathF.Cos(angle * Mathf.Deg2Rad), sin = MathF.Sin(angle * Mathf.Deg2Rad);
+			var me = new Shape2D { p = Shape2D.Box(size)
 				.Select(v => origin + new Vector2(v.x * cos - v.y * sin, v.x * sin + v.y * cos)).ToArray() };
 			return Hits(distance, (c, s) => {
 				var h = new RaycastHit2D { collider = c };
