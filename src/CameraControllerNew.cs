@@ -35,6 +35,7 @@ public class CameraControllerNew : MonoBehaviour, ICameraController {
 	private bool followPlayer = true;
 	private Transform upBorder, downBorder, leftBorder, rightBorder;
 	private float shakeTime, shakeDuration, shakeStrength, shakeY;
+	private Tween maskTween;
 
 	// Visible size in world units: twice the orthographic size high, at 16:9.
 	public float ScreenHeight { get { return cam.orthographicSize * 2; } }
@@ -87,6 +88,7 @@ public class CameraControllerNew : MonoBehaviour, ICameraController {
 
 	// Shows the mask from clear and fades it to alpha, then calls back.
 	public void FadeInMask(float duration, float alpha, Action callback) {
+		EndMaskFade();
 		mask.gameObject.SetActive(true);
 		mask.enabled = true;
 		Color c = mask.color;
@@ -97,6 +99,7 @@ public class CameraControllerNew : MonoBehaviour, ICameraController {
 
 	// Fades the mask to alpha, hides it (its callers show it again before use), then calls back.
 	public void FadeOutMask(float duration, float alpha, Action callback) {
+		EndMaskFade();
 		FadeMask(duration, alpha, () => {
 			mask.enabled = false;
 			if (callback != null) callback();
@@ -104,9 +107,14 @@ public class CameraControllerNew : MonoBehaviour, ICameraController {
 	}
 
 	void FadeMask(float duration, float alpha, Action callback) {
-		mask.DOFade(alpha, duration).OnComplete(() => {
+		maskTween = mask.DOFade(alpha, duration).OnComplete(() => {
 			if (callback != null) callback();
 		});
+	}
+
+	// A fade still running is ended first, its callback too, so it does not write over the new one.
+	void EndMaskFade() {
+		if (maskTween != null) maskTween.Complete();
 	}
 
 	// Shows the overlay text and fades it from fromAlpha to toAlpha, then calls back.

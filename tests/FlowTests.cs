@@ -151,6 +151,24 @@ public class FlowTests : GameTest {
 	}
 
 	[Fact]
+	public void PromptWakeUpPressesGoBlackUnderTheTextWhileTheTitlesFadeRuns() {
+		Engine.Load(GameScene.Build);
+		Until(() => GameScene.title.logo.color.a >= 1, 12);
+		Engine.Run(0.1f);
+		Tap(KeyCode.J);
+		Until(() => GameScene.logic.currGameSection == GameScene.firstSection, 10.1f);
+		Until(() => GameScene.sleeper.IsShowed, 3);
+		Tap(KeyCode.J);
+		// The next tip comes 2 s later.
+		Engine.Run(2.3f);
+		Tap(KeyCode.J);
+		Until(() => GameScene.cam.overlayText.gameObject.activeSelf && GameScene.cam.overlayText.color.a >= 1, 3);
+		// The title's fade-out ended at the press: its hiding and its black went before the fade-in.
+		Assert.True(GameScene.cam.mask.enabled);
+		Assert.Equal(Color.black, GameScene.cam.mask.color);
+	}
+
+	[Fact]
 	public void PushSectionSwapsUnderTheMaskAndAnEndSectionEndsTheGame() {
 		GameSection next = null, end = null;
 		Engine.Load(() => {
