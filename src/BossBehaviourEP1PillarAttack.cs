@@ -150,8 +150,6 @@ public class BossBehaviourEP1PillarAttack : MonoBehaviour, IBossBehaviour {
 
         // tween
         Vector2 dir = playerTrans.position - prepareRootTrans.position;
-        // dy is flipped, so the beam heads up when the player is below the sun.
-        dir.y = -dir.y;
         // A random horizontal jitter of ±10 makes the aim less exact.
         dir.x += UnityEngine.Random.Range(-10f, 10f);
 

@@ -221,6 +221,11 @@ public class HazardTests : GameTest {
 		// Running in: the sun beam, then the marker following the hero, then held while he runs on.
 		Input.Press(KeyCode.D);
 		Until(() => Clones("sunBeam").Length == 1);
+		Transform beam = Clones("sunBeam")[0];
+		Vector2 from = beam.position;
+		Engine.Step();
+		// Down from the sun toward the hero, give or take its small jitter.
+		Assert.InRange(Vector2.Angle((Vector2)beam.position - from, (Vector2)hero.transform.position - from), 0f, 2f);
 		Until(() => Clones("warning").Length == 1);
 		Transform marker = Clones("warning")[0];
 		float x0 = marker.position.x;
