@@ -330,13 +330,16 @@ public class WorldTests : GameTest {
 	[Fact]
 	public void EditorToolsInEditModeAndTesterInPlay() {
 		Application.isPlaying = false;
-		SpriteRenderer dragged = null;
+		SpriteRenderer dragged = null, tile = null;
 		Camera view = null;
 		Animator animator = null;
 		Engine.Load(() => {
 			Box("ground", null, 100, 100, Color.white, 0, 0).gameObject.AddComponent<BoxCollider2D>().size = new Vector2(100, 100);
 			dragged = Box("stone", null, 50, 50, Color.white, 77, 20);
 			dragged.gameObject.AddComponent<MouseDragSnapper>();
+			Box("tileA", null, 40, 40, Color.white, 0, 70).gameObject.AddComponent<MouseDragSnapper>();
+			tile = Box("tileC", null, 40, 40, Color.white, -35, 108);
+			tile.gameObject.AddComponent<MouseDragSnapper>();
 			Add<Camera>("Main Camera").orthographicSize = 540;
 			view = Add<Camera>("view");
 			UIViewport port = view.gameObject.AddComponent<UIViewport>();
@@ -349,6 +352,9 @@ public class WorldTests : GameTest {
 		});
 		Engine.Step();
 		Assert.Equal(new Vector3(75, 0, 0), dragged.transform.position);
+		// Over the top-left corner of a tile resting on the ground, it lands on the tile's top: the
+		// collider the tile's snapper added has the sprite's size.
+		Assert.Equal(new Vector3(0, 110, 0), tile.transform.position);
 		Assert.Equal(new Rect(0.25f, 0.25f, 0.5f, 0.5f), view.rect);
 		Assert.Equal(270, view.orthographicSize);
 

@@ -92,6 +92,11 @@ namespace UnityEngine {
 			}
 			Component c = (Component)Activator.CreateInstance(type, true);
 			Attach(c);
+			// A box collider added beside a sprite is fitted to it.
+			if (c is BoxCollider2D box && GetComponent<SpriteRenderer>() is SpriteRenderer r && r.sprite != null) {
+				box.size = r.sprite.bounds.size;
+				box.offset = r.sprite.bounds.center;
+			}
 			Engine.Added(c);
 			return c;
 		}
