@@ -73,6 +73,11 @@ public static class GameScene {
 		floor = Add<BoxCollider2D>("floor", block.transform, 2000, -50);
 		floor.tag = "Land";
 		floor.size = new Vector2(6000, 100);
+		// The end of the play-test: near the floor's right end.
+		BoxCollider2D end = Add<GameEnd>("GameEnd", block.transform, 4800, 0).gameObject.AddComponent<BoxCollider2D>();
+		end.isTrigger = true;
+		end.size = new Vector2(100, 400);
+		end.offset = new Vector2(0, 200);
 
 		checkPoint = Add<LevelCheckPoint>("checkPoint0", block.transform);
 		BoxCollider2D area = checkPoint.gameObject.AddComponent<BoxCollider2D>();
@@ -176,6 +181,7 @@ public static class GameScene {
 		trail.AddComponent<XffectHelper>();
 		trail.SetActive(false);
 		hero.deathCountText = Label("deathCount", cam.transform, "0");
+		hero.remainTimeTextMesh = Add<TextMesh>("remainTime", go.transform, 0, 250);
 
 		ghost = Add<HeroDeath>("HeroGhost", null, 0, 75);
 		Animator death = ghost.gameObject.AddComponent<Animator>();
@@ -245,11 +251,11 @@ public static class GameScene {
 	}
 
 	static void BuildSound() {
-		string[] numbered = Enumerable.Range(1, 8).Select(i => "StepOnWood0" + i).Concat(Enumerable.Range(1, 6).Select(i => "LanternFire0" + i)).ToArray();
+		string[] numbered = Enumerable.Range(1, 8).SelectMany(i => new[] { "StepOnWood0" + i, "GrassStep0" + i }).Concat(Enumerable.Range(1, 6).Select(i => "LanternFire0" + i)).ToArray();
 		sound = Add<SoundMgr>("SoundMgr");
 		sound.bgms = Clips(120, "title", "forest").Concat(Clips(30, "EnvironmentWind", "Leaves", "GentleWind", "FastWind", "instruments", "gearSound1", "gearSound2")).ToArray();
 		sound.sfxs = Clips(0.5f, "GetUp", "PawnJump", "PawnDown", "checkPoint", "Die", "GoOutDream", "UIMove", "TextChange",
-			"FatBoyFootStep", "FatBoyPawnDown", "FatBoyJumpLantern", "FatBoyJumpFloor").Concat(Clips(0.3f, numbered)).ToArray();
+			"FatBoyFootStep", "FatBoyPawnDown", "FatBoyJumpLantern", "FatBoyJumpFloor", "BambooCurtain", "BambooCurtain_2", "rainDrop").Concat(Clips(0.3f, numbered)).ToArray();
 
 		// Its singleton keeps it across scene loads (so it stands at the root): a reload uses the one kept.
 		mixer = Object.FindObjectOfType<AudioMixerMgr>();

@@ -131,10 +131,7 @@ public class HazardTests : GameTest {
 
 	[Fact]
 	public void HeatPlatformShowsTheTimeLeftAndOverheatKills() {
-		InFirstSection(() => {
-			Trigger<HeatPlatform>("heat", block.transform, 0, 0, 200, 40).heatTime = 1;
-			hero.remainTimeTextMesh = Add<TextMesh>("remain", hero.transform, 0, 250);
-		});
+		InFirstSection(() => Trigger<HeatPlatform>("heat", block.transform, 0, 0, 200, 40).heatTime = 1);
 		Assert.Equal(0.5f, float.Parse(hero.remainTimeTextMesh.text), 1);
 		Assert.Equal("0", Deaths);
 		Engine.Run(0.6f);

@@ -41,7 +41,7 @@ public class HeroTests : GameTest {
 	}
 
 	static bool Anim(string name) { return hero.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName(name); }
-	static bool Steps() { return Enumerable.Range(1, 8).Any(i => sound.IsSfxPlaying("StepOnWood0" + i)); }
+	static bool Steps(string ground = "StepOnWood0") { return Enumerable.Range(1, 8).Any(i => sound.IsSfxPlaying(ground + i)); }
 
 	[Fact]
 	public void WalksInNarrativeModeRunsTurnsSlidesAndStandsWithAAndD() {
@@ -73,6 +73,12 @@ public class HeroTests : GameTest {
 		Assert.Equal(new[] { "run", "slide", "stand" }, States(0.5f));
 		Input.Release(KeyCode.D);
 		Assert.Equal(0f, hero.GetVelocityX());
+
+		// By the lake house the steps are on grass.
+		Engine.Reset();
+		Play(() => firstSection.name = "LevelLakeHouseSection");
+		Input.Press(KeyCode.D);
+		Until(() => Steps("GrassStep0"), 1);
 	}
 
 	[Fact]

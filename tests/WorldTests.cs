@@ -245,6 +245,7 @@ public class WorldTests : GameTest {
 			curtain.runtimeAnimatorController = Controller("Curtain", "static 1|out 1|hide 1", "out>out hide>hide", "");
 		});
 		Hold(KeyCode.D, () => X(hero) > 820, 2);
+		Assert.True(sound.IsSfxPlaying("BambooCurtain"));
 		Until(() => hand.hand.activeSelf, 1);
 		Assert.Equal(1000, X(hand), 1);
 		Assert.True(In(curtain, "out"));
@@ -323,6 +324,7 @@ public class WorldTests : GameTest {
 		Assert.Contains(rain.GetComponentsInChildren<Rain>(), r => r.transform.localPosition.y < 500);
 		Engine.Run(2.2f);
 		Assert.Equal(560, rain.countPerSec);
+		Assert.True(sound.IsSfxPlaying("rainDrop"));
 		Assert.Contains(pool.GetComponentsInChildren<Rain>(true), r => !r.gameObject.activeSelf);
 		Assert.Contains(cam.GetComponentsInChildren<Animator>(), a => a.name == "raindrop");
 	}
