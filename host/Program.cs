@@ -1,5 +1,6 @@
 // The start: builds the scene, then runs frames in simulated time on the commands read from
 // standard input (press, release, tap, wait, show, quit), printing the game's log as it goes.
+// With --tools it builds the analytics tools' scene instead (host/Tools.cs).
 using System;
 using System.Globalization;
 using UnityEngine;
@@ -8,7 +9,8 @@ using UnityEngine.SceneManagement;
 public static class Program {
 	public static void Main(string[] args) {
 		GameScene.analytics = Array.IndexOf(args, "--analytics") >= 0 || Environment.GetEnvironmentVariable("GAME_ANALYTICS") == "1";
-		SceneManager.Register(0, GameScene.Build);
+		bool tools = Array.IndexOf(args, "--tools") >= 0;
+		SceneManager.Register(0, tools ? ToolScene.Build : GameScene.Build);
 		SceneManager.Open(0);
 		string line;
 		while (!Engine.quitRequested && (line = Console.ReadLine()) != null) {
@@ -16,7 +18,7 @@ public static class Program {
 			if (word.Length == 0 || word[0].StartsWith("#")) continue;
 			Console.WriteLine("> " + line.Trim());
 			try {
-				if (!Run(word)) break;
+				if (!(tools ? ToolScene.Run(word) : Run(word))) break;
 			} catch (Exception e) {
 				Console.WriteLine("Error: " + e);
 			}

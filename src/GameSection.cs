@@ -250,10 +250,8 @@ public class GameSection : MonoBehaviour
 			if(block.IsActive() == false)
 				block.OnActive();
 
-			if(block.IsEntered() == false)
-				block.OnEnter();
-			// Moving forward, the player leaves the previous block; reverse mirrors this with the
-			// next block.
+			// Moving forward, the player leaves the previous block before entering this one;
+			// reverse mirrors this with the next block.
 			if(reverse == false)
 			{
 				if(block.previous != null)
@@ -281,6 +279,8 @@ public class GameSection : MonoBehaviour
 				}
 			}
 
+			if(block.IsEntered() == false)
+				block.OnEnter();
 
 			// The player is registered with the new block only after being unregistered from the
 			// block it came from.

@@ -97,8 +97,8 @@ public class LevelBlock : MonoBehaviour , ILevelBlock
             item.OnEntertBlock(this);
         }
 
-        // The section name is built as sectionName_index, for example "Forest_3"; OnLeave ends
-        // whichever section is open.
+        // The section name is built as sectionName_index, for example "Forest_3"; the block left
+        // before this one has already ended its own section.
         TestAnalyticsMgr.Instance.SectionStart(section.sectionName + "_" + index);
     }
     public virtual void OnLeave()

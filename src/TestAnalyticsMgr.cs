@@ -340,6 +340,7 @@ public class TestAnalyticsMgr : MonoBehaviour
         pi.Set("PlayAtDateTime", testingData.playAtDateTime);
         pi.Set("Version", version);
         pi.Set("Data", analyticsData);
+        pi.Set("Tag", tag);
         pi.Create(null);
 
         while(!pi.isDone)
@@ -488,7 +489,8 @@ public class TestAnalyticsMgr : MonoBehaviour
     {
         if (!enable)
             return;
-        // If a section is already open, only its start time is reset and the first name is kept.
+        // Blocks are left before the next is entered, so a section is open here only if it was
+        // never ended; it then keeps its name and only its start time is reset.
         if (currSectionData == null)
         {
             currSectionData = new SectionData();
@@ -652,7 +654,7 @@ public class TestAnalyticsMgr : MonoBehaviour
     private float lastTrackingTime = 0;
 
     /// <summary>
-    /// Builds one child object per section holding death, input and track dots. All dots start
+    /// Builds one child object per level holding the death, input and track dots of all its sections. All dots start
     /// inactive, and CheckSectionData turns on the ones inside the chosen time window.
     /// </summary>
     public void LoadData(LevelData currLevelData)
@@ -672,15 +674,15 @@ public class TestAnalyticsMgr : MonoBehaviour
         int deathTimes = 0;
         int inputTimes = 0;
 
+        currLevelData.name = currLevelData.playerId + currLevelData.date;
+        currLevelData.name = currLevelData.name.GetHashCode().ToString();
+        GameObject levelGo = new GameObject(currLevelData.name);
+        levelGo.transform.parent = this.transform;
+
         foreach (SectionData sectionData in currLevelData.sectionDatas)
         {
             deathTimes += sectionData.deathDatas.Count;
             inputTimes += sectionData.inputDatas.Count;
-
-            currLevelData.name = currLevelData.playerId + currLevelData.date + "_" + sectionData.sectionName;
-            currLevelData.name = currLevelData.name.GetHashCode().ToString();
-            GameObject levelGo = new GameObject(currLevelData.name);
-            levelGo.transform.parent = this.transform;
 
             for (int i = 0; i < sectionData.deathDatas.Count; i++)
             {
@@ -700,7 +702,7 @@ public class TestAnalyticsMgr : MonoBehaviour
             for (int i = 0; i < sectionData.inputDatas.Count; i++)
             {
                 GameObject inputDot = null;
-                // Only the A, D and J key names have a prefab.
+                // A, D and J have their own prefabs; other keys get the plain dot.
                 if (sectionData.inputDatas[i].type == KeyCode.A.ToString())
                 {
                     inputDot = UnityEngine.Object.Instantiate(dirLeftDotPrefab) as GameObject;
@@ -712,6 +714,10 @@ public class TestAnalyticsMgr : MonoBehaviour
                 else if (sectionData.inputDatas[i].type == KeyCode.J.ToString())
                 {
                     inputDot = UnityEngine.Object.Instantiate(buttonDotPrefab) as GameObject;
+                }
+                else
+                {
+                    inputDot = UnityEngine.Object.Instantiate(whiteDotPrefab) as GameObject;
                 }
 
                 inputDot.name = sectionData.sectionName + "_input_" + Math.Round(sectionData.inputDatas[i].timestamp, 2);

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net.Http;
@@ -30,10 +31,10 @@ public class AnalyticsTests : GameTest {
 		Assert.True(done());
 	}
 
+	// The tool scene's folder, emptied.
 	static string Dir() {
-		Directory.CreateDirectory("Assets/Resources/TestData");
-		foreach (string f in Directory.GetFiles("Assets/Resources/TestData", "*.dat")) File.Delete(f);
-		return "Assets/Resources/TestData/";
+		foreach (string f in Directory.GetFiles(ToolScene.DataDir, "*.dat")) File.Delete(f);
+		return ToolScene.DataDir;
 	}
 
 	static string Json(object o) {
@@ -41,27 +42,38 @@ public class AnalyticsTests : GameTest {
 		return fsJsonPrinter.CompressedJson(data);
 	}
 
-	// A stored session as the game uploads it: one section with a death, three inputs and two track points (one at 8 s).
+	// A stored session as the game uploads it: a section with a death, three inputs (R the one
+	// without a prefab of its own) and two track points (one at 8 s), then a section with a J at 9 s.
 	static TestingData Session() {
 		SectionData s = new SectionData { sectionName = "S_0" };
 		s.deathDatas.Add(new DeathData(new Vector3(1, 2, 0), 1.5f));
-		foreach (string key in new[] { "A", "D", "J" }) s.inputDatas.Add(new InputData(new Vector3(key[0], 0, 0), key[0] / 100f, key));
+		foreach (string key in new[] { "A", "D", "R" }) s.inputDatas.Add(new InputData(new Vector3(key[0], 0, 0), key[0] / 100f, key));
 		s.trackDatas.Add(new TrackData(new Vector3(10, 20, 0), 2f, true));
 		s.trackDatas.Add(new TrackData(new Vector3(30, 40, 0), 8f, true));
+		SectionData s1 = new SectionData { sectionName = "S_1" };
+		s1.inputDatas.Add(new InputData(new Vector3(50, 0, 0), 9f, "J"));
 		LevelData level = new LevelData { playerId = "p1", date = "12_01_2026-10_00_00" };
 		level.sectionDatas.Add(s);
+		level.sectionDatas.Add(s1);
 		return new TestingData { playerId = "p1", version = "v1", playAtDateTime = level.date, tag = "12s", data = Json(level) };
 	}
 
-	// The host's scene from the title through the wake-up, then running right into a Gear and
-	// dying, then left into the GameEnd trigger.
-	static void PlayToGearAndEnd() {
+	// The host's scene with a Gear on the left and a second block from x 1500 (its checkpoint
+	// switches the block): from the title through the wake-up, left into the Gear and dying, then
+	// right into the second block, a jump there, and on to the host's GameEnd.
+	static void PlayToGearAndEnd(string tag = null) {
 		Engine.Load(() => {
 			GameScene.Build();
-			BoxCollider2D gear = GameScene.Add<BoxCollider2D>("gear", GameScene.block.transform, 600, 100);
+			GameScene.analyticsMgr.tag = tag;
+			BoxCollider2D gear = GameScene.Add<BoxCollider2D>("gear", GameScene.block.transform, -300, 100);
 			gear.tag = "Gear";
 			gear.isTrigger = true;
-			GameScene.Add<GameEnd>("end", GameScene.block.transform, -400, 100).gameObject.AddComponent<BoxCollider2D>().isTrigger = true;
+			LevelBlock second = GameScene.Add<LevelBlock>("block1", GameScene.block.transform.parent, 1500, 0);
+			second.index = 1;
+			second.resources = new List<GameObject>();
+			BoxCollider2D area = GameScene.Add<LevelCheckPoint>("checkPoint1", second.transform).gameObject.AddComponent<BoxCollider2D>();
+			area.isTrigger = true;
+			area.size = new Vector2(100, 200);
 		});
 		Engine.Run(12);
 		foreach (float wait in new[] { 22f, 3, 3, 5 }) {
@@ -70,16 +82,20 @@ public class AnalyticsTests : GameTest {
 			Input.Release(KeyCode.J);
 			Engine.Run(wait);
 		}
-		foreach (KeyCode key in new[] { KeyCode.D, KeyCode.A }) {
-			Input.Press(key);
-			Engine.Run(1.5f);
-			Input.Release(key);
-			Engine.Run(3);
-		}
+		Input.Press(KeyCode.A);
+		Engine.Run(1.5f);
+		Input.Release(KeyCode.A);
+		Engine.Run(3);
+		Input.Press(KeyCode.D);
+		Engine.Run(4);
+		Tap(KeyCode.J);
+		Engine.Run(6);
+		Input.Release(KeyCode.D);
+		Engine.Run(1);
 	}
 
 	[Fact]
-	public void APlayedSessionIsCachedSentToTheServerAndUncached() {
+	public void APlayedSessionIsCachedSentToTheServerWithItsTagAndUncached() {
 		PurgeServer();
 		string tag = Guid.NewGuid().ToString();
 		// Left in the cache by an earlier run: Start sends it again.
@@ -87,7 +103,7 @@ public class AnalyticsTests : GameTest {
 		PlayerPrefs.SetString("old", Json(new TestingData { playerId = "earlier", tag = tag + "-old", data = "{}" }));
 		GameScene.analytics = true;
 		try {
-			PlayToGearAndEnd();
+			PlayToGearAndEnd(tag);
 		} finally {
 			GameScene.analytics = false;
 		}
@@ -96,20 +112,25 @@ public class AnalyticsTests : GameTest {
 
 		ParseInstanceCollection list = new ParseClass("/classes/Testing").List();
 		Until(() => list.isDone);
-		Assert.Contains(list.items, i => i.Get<string>("Tag") == tag + "-old");
-		Assert.Equal(2, list.items.Length);
-		JObject sent = JObject.Parse(list.items.Single(i => i.Get<string>("Tag") == null).Get<string>("Data"));
-		JToken section = JObject.Parse((string)sent["data"])["sectionDatas"].Single();
-		Assert.Equal("LevelDesignSection_0", (string)section["sectionName"]);
-		Assert.Single(section["deathDatas"]);
-		Assert.Equal(new[] { "D", "A" }, section["inputDatas"].Select(d => (string)d["type"]));
-		Assert.True(section["trackDatas"].Count() > 5);
+		Assert.Equal(new[] { tag, tag + "-old" }, list.items.Select(i => i.Get<string>("Tag")).OrderBy(t => t));
+		JObject sent = JObject.Parse(list.items.Single(i => i.Get<string>("Tag") == tag).Get<string>("Data"));
+		// Each block is its own section, with its own events.
+		JToken[] sections = JObject.Parse((string)sent["data"])["sectionDatas"].ToArray();
+		Assert.Equal(new[] { "LevelDesignSection_0", "LevelDesignSection_1" }, sections.Select(s => (string)s["sectionName"]));
+		Assert.Equal(new[] { 1, 0 }, sections.Select(s => s["deathDatas"].Count()));
+		Assert.Equal(new[] { "A D", "J" }, sections.Select(s => string.Join(" ", s["inputDatas"].Select(d => (string)d["type"]))));
+		Assert.All(sections, s => Assert.True(s["trackDatas"].Count() > 5));
+
+		// The downloader shows it with its tag.
+		Engine.Reset();
+		Engine.Load(ToolScene.Build);
+		Until(() => ToolScene.downloader.scrollViewRightContentTrans.childCount == 2);
+		Assert.Contains(ToolScene.downloader.scrollViewRightContentTrans.Cast<Transform>(), c => c.GetComponent<ScrollCell>().lengthField.text == tag);
 	}
 
 	[Fact]
 	public void SessionsAreListedDownloadedToFilesAndDeleted() {
 		PurgeServer();
-		string dir = Dir();
 		ParseInstance pi = new ParseClass("/classes/Testing").New();
 		pi.Set("Data", Json(Session()));
 		pi.Set("Tag", "12s");
@@ -117,21 +138,9 @@ public class AnalyticsTests : GameTest {
 		Until(() => pi.isDone);
 		Assert.Null(pi.error);
 
-		TestingDataDownloader downloader = null;
-		Engine.Load(() => {
-			Transform prefabs = GameScene.Go("Prefabs").transform;
-			prefabs.gameObject.SetActive(false);
-			ScrollCell cell = GameScene.Go("cell", prefabs).AddComponent<RectTransform>().gameObject.AddComponent<ScrollCell>();
-			cell.playerIdField = GameScene.Label("id", cell.transform, "");
-			cell.verionField = GameScene.Label("version", cell.transform, "");
-			cell.dateTimeField = GameScene.Label("date", cell.transform, "");
-			cell.lengthField = GameScene.Label("length", cell.transform, "");
-			cell.buttonText = GameScene.Label("button", cell.transform, "");
-			downloader = GameScene.Add<TestingDataDownloader>("Downloader");
-			downloader.scrollCellPrefab = cell.gameObject;
-			downloader.scrollViewRightContentTrans = GameScene.Go("right").AddComponent<RectTransform>();
-			downloader.scrollViewLeftContentTrans = GameScene.Go("left").AddComponent<RectTransform>();
-		});
+		Engine.Load(ToolScene.Build);
+		string dir = Dir();
+		TestingDataDownloader downloader = ToolScene.downloader;
 		Until(() => downloader.scrollViewRightContentTrans.childCount == 1);
 		ScrollCell remote = downloader.scrollViewRightContentTrans.GetChild(0).GetComponent<ScrollCell>();
 		Assert.Equal(new[] { "p1", "v1", "12s", "Download" }, new[] { remote.playerIdField.text, remote.verionField.text, remote.lengthField.text, remote.buttonText.text });
@@ -152,36 +161,25 @@ public class AnalyticsTests : GameTest {
 
 	[Fact]
 	public void StoredSessionsShowAsDotsAndAnimation() {
-		File.WriteAllText(Dir() + "p1.dat", Json(Session()));
-		TestAnalyticsMgr mgr = null;
 		Application.isPlaying = false;
-		Engine.Load(() => {
-			Transform prefabs = GameScene.Go("Prefabs").transform;
-			prefabs.gameObject.SetActive(false);
-			foreach (string name in new[] { "textDot", "dirLeftDot", "dirRightDot", "buttonDot" }) {
-				AnalyticsDot dot = GameScene.Add<AnalyticsDot>(name, prefabs);
-				dot.gameObject.AddComponent<SpriteRenderer>();
-				dot.text = GameScene.Add<TextMesh>("text", dot.transform);
-				dot.text.gameObject.AddComponent<MeshRenderer>();
-				Resources.Register("TestingAnalytics/" + name, dot.gameObject);
-			}
-			mgr = GameScene.Add<TestAnalyticsMgr>("TestAnalyticsMgr");
-			mgr.enable = true;
-		});
+		Engine.Load(ToolScene.Build);
+		File.WriteAllText(Dir() + "p1.dat", Json(Session()));
+		TestAnalyticsMgr mgr = ToolScene.viewer;
 		mgr.LoadFiles();
-		Transform level = mgr.transform.GetChild(0);
-		Assert.Equal(6, level.childCount);
+		// One object for the level, holding the dots of both sections; R has the plain dot.
+		Transform level = mgr.transform.Cast<Transform>().Single();
+		Assert.Equal(7, level.childCount);
+		Assert.NotNull(level.Find("S_0_input_0.82"));
 		Transform death = level.Find("S_0_death_1.5");
 		Assert.Equal(Color.red, death.GetComponent<SpriteRenderer>().color);
 		Assert.Equal(new Vector3(1, 2, 0), death.position);
 		Assert.Equal(Color.blue, level.Find("S_0_input_0.68").GetComponent<SpriteRenderer>().color);
 		Assert.All(level.Cast<Transform>(), t => Assert.False(t.gameObject.activeSelf));
 
-		mgr.showDeathData = mgr.showInputData = mgr.showTrackData = true;
 		mgr.showTimeLength = 5;
 		mgr.CheckSectionData();
 		Assert.Equal(5, level.Cast<Transform>().Count(t => t.gameObject.activeSelf));
-		Assert.False(level.Find("S_0_track_8").gameObject.activeSelf);
+		Assert.False(level.Find("S_0_track_8").gameObject.activeSelf || level.Find("S_1_input_9").gameObject.activeSelf);
 
 		mgr.clip = new AnimationClip();
 		mgr.animationEndTime = 10;
