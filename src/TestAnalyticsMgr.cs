@@ -654,8 +654,9 @@ public class TestAnalyticsMgr : MonoBehaviour
     private float lastTrackingTime = 0;
 
     /// <summary>
-    /// Builds one child object per level holding the death, input and track dots of all its sections. All dots start
-    /// inactive, and CheckSectionData turns on the ones inside the chosen time window.
+    /// Builds one child object per level holding the death, input and track dots of all its
+    /// sections. All dots start inactive, and CheckSectionData turns on the ones inside the chosen
+    /// time window.
     /// </summary>
     public void LoadData(LevelData currLevelData)
     {
