@@ -77,9 +77,7 @@ public class AnalyticsTests : GameTest {
 		});
 		Engine.Run(12);
 		foreach (float wait in new[] { 22f, 3, 3, 5 }) {
-			Input.Press(KeyCode.J);
-			Engine.Step();
-			Input.Release(KeyCode.J);
+			Tap(KeyCode.J);
 			Engine.Run(wait);
 		}
 		Input.Press(KeyCode.A);

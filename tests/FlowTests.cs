@@ -122,13 +122,18 @@ public class FlowTests : GameTest {
 		Assert.Equal(240f, GameScene.cam.transform.position.y, 1);
 	}
 
-	[Fact]
-	public void ThreePressesWakeTheHeroAndGiveBackTheInput() {
+	// The host's scene from its start: a key once the logo is in, then on into the first section.
+	static void PastTheTitle() {
 		Engine.Load(GameScene.Build);
 		Until(() => GameScene.title.logo.color.a >= 1, 12);
 		Engine.Run(0.1f);
 		Tap(KeyCode.J);
 		Until(() => GameScene.logic.currGameSection == GameScene.firstSection, 10.1f);
+	}
+
+	[Fact]
+	public void ThreePressesWakeTheHeroAndGiveBackTheInput() {
+		PastTheTitle();
 		// The title's white mask fades out over 10 s and is hidden: the sleeper is seen.
 		Until(() => !GameScene.cam.mask.enabled, 10.1f);
 		Assert.True(GameScene.sleeper.IsShowed);
@@ -152,11 +157,7 @@ public class FlowTests : GameTest {
 
 	[Fact]
 	public void PromptWakeUpPressesGoBlackUnderTheTextWhileTheTitlesFadeRuns() {
-		Engine.Load(GameScene.Build);
-		Until(() => GameScene.title.logo.color.a >= 1, 12);
-		Engine.Run(0.1f);
-		Tap(KeyCode.J);
-		Until(() => GameScene.logic.currGameSection == GameScene.firstSection, 10.1f);
+		PastTheTitle();
 		Until(() => GameScene.sleeper.IsShowed, 3);
 		Tap(KeyCode.J);
 		// The next tip comes 2 s later.
