@@ -110,9 +110,9 @@ public class TestAnalyticsMgr : MonoBehaviour
         // play so that recorded positions are not drawn over live play.
         if (Application.isPlaying)
         {
-            foreach (Transform child in this.transform)
+            for (int i = this.transform.childCount - 1; i >= 0; i--)
             {
-                DestroyImmediate(child.gameObject);
+                DestroyImmediate(this.transform.GetChild(i).gameObject);
             }
         }
     }
@@ -440,6 +440,7 @@ public class TestAnalyticsMgr : MonoBehaviour
         sessionStart = true;
         startTime = Time.realtimeSinceStartup;
         currLevelData = new LevelData();
+        currSectionData = null;
         currLevelData.sessionId = System.Guid.NewGuid().ToString();
         currLevelData.playerId = SystemInfo.deviceUniqueIdentifier;
         // hh is a 12-hour field with no AM/PM marker, so UTC times twelve hours apart on the same
@@ -572,9 +573,9 @@ public class TestAnalyticsMgr : MonoBehaviour
         // them.
         if (!Application.isPlaying)
         {
-            foreach (Transform child in this.transform)
+            for (int i = this.transform.childCount - 1; i >= 0; i--)
             {
-                DestroyImmediate(child.gameObject);
+                DestroyImmediate(this.transform.GetChild(i).gameObject);
             }
         }
 
@@ -609,9 +610,8 @@ public class TestAnalyticsMgr : MonoBehaviour
         }
         // generate line textures
         lineTextures.Clear();
-        // Textures are rebuilt after all LoadData calls. Each LoadData picks colorIndex from the
-        // count left by the previous load, which is 0 on the first load, and Random.Range(0, 0)
-        // returns 0.
+        // Textures are rebuilt after all LoadData calls, one per entry of lineColors, the range
+        // each LoadData picks colorIndex from.
         for (int i = 0; i < lineColors.Length; i++)
         {
             Texture2D tex = new Texture2D(4, 4);
@@ -754,7 +754,7 @@ public class TestAnalyticsMgr : MonoBehaviour
         totalPlayedTime = currLevelData.playedTime;
 
         // set player's own color
-        currLevelData.colorIndex = UnityEngine.Random.Range(0, lineTextures.Count);
+        currLevelData.colorIndex = UnityEngine.Random.Range(0, lineColors.Length);
     }
 
     public void DrawLine()

@@ -184,6 +184,28 @@ public class AnalyticsTests : GameTest {
 		mgr.GenerateAnimation();
 		AnimationCurve x = mgr.clip.curves[("", typeof(Transform), "localPosition.x")];
 		Assert.Equal(new[] { 65f, 68f, 10f, 30f }, new[] { 0.65f, 0.68f, 2f, 8f }.Select(x.Evaluate));
+
+		// Loading again clears every old level object first.
+		File.WriteAllText(ToolScene.DataDir + "p2.dat", Json(Session()));
+		mgr.LoadFiles();
+		mgr.LoadFiles();
+		Assert.Equal(2, mgr.transform.childCount);
+	}
+
+	[Fact]
+	public void ASectionLeftOpenAtSessionEndIsNotFiledUnderTheNext() {
+		TestAnalyticsMgr mgr = GameScene.Add<TestAnalyticsMgr>("TestAnalyticsMgr");
+		mgr.enable = true;
+		PlayerPrefs.SetString("TestCacheKeys", "[]");
+		mgr.SessionStart();
+		mgr.SectionStart("S_0");
+		mgr.SessionEnd();
+		mgr.SessionStart();
+		mgr.SectionStart("S_1");
+		mgr.SectionEnd();
+		Assert.Equal("S_1", mgr.GetSections().Single().sectionName);
+		// The ended session's upload finishes before the next test lists the server.
+		Until(() => PlayerPrefs.GetString("TestCacheKeys") == "[]");
 	}
 
 	[Fact]

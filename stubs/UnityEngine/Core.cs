@@ -204,7 +204,8 @@ namespace UnityEngine {
 		public Transform root { get { return parentTr == null ? this : parentTr.root; } }
 		public int childCount { get { return children.Count; } }
 		public Transform GetChild(int index) { return children[index]; }
-		public IEnumerator GetEnumerator() { return children.ToList().GetEnumerator(); }
+		// Live by index, as the engine's: a child removed during the loop moves the next one into its place.
+		public IEnumerator GetEnumerator() { for (int i = 0; i < children.Count; i++) yield return children[i]; }
 		public Transform Find(string path) {
 			Transform t = this;
 			foreach (string part in path.Split('/')) {
