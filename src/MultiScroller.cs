@@ -39,6 +39,7 @@ public class MultiScroller : MonoBehaviour {
                 newPage.id = page.id;
                 newPage.index = page.index;
                 newPage.originalPos = page.originalPos;
+                newPage.trans = page.trans;
                 group.pageSnake[count] = newPage;
                 count++;
             }

@@ -242,8 +242,8 @@ public class MultiScrollerMgr : MonoBehaviour, ILevelItem
 		{
 			return;
 		}
-		// Stays 0 in edit mode. Auto-scroll and the delta formulas then do not move, while the
-		// absolute formulas still follow the camera.
+		// Stays 0 in edit mode. Auto-scroll then does not move, while the delta and absolute
+		// formulas still follow the camera.
 		float num = 0f;
 		if (!Application.isPlaying)
 		{
@@ -316,7 +316,7 @@ public class MultiScrollerMgr : MonoBehaviour, ILevelItem
 					}
 					else
 					{
-						this.tempPosVec3.x = this.tempPosVec3.x + num2 * num * scrollGroup.speedX;
+						this.tempPosVec3.x = this.tempPosVec3.x + num2 * scrollGroup.speedX;
 					}
 					if (scrollGroup.newYCalMethod)
 					{
@@ -325,7 +325,7 @@ public class MultiScrollerMgr : MonoBehaviour, ILevelItem
 					}
 					else
 					{
-						this.tempPosVec3.y = this.tempPosVec3.y + num3 * num * scrollGroup.speedY;
+						this.tempPosVec3.y = this.tempPosVec3.y + num3 * scrollGroup.speedY;
 					}
 				}
 				// Clamping happens only when both limits are set. It compares local y values.

@@ -100,14 +100,16 @@ public class WorldTests : GameTest {
 	[Fact]
 	public void ScrollerGroupsFollowTheCameraOrScrollWrapAndClamp() {
 		ScrollerAnchor anchor = null;
-		ScrollGroup near = null, clouds = null;
+		MultiScroller layers = null;
+		ScrollGroup near = null, far = null, clouds = null;
 		InFirstSection(() => {
-			var layers = Add<MultiScroller>("layers", scroller.transform);
+			layers = Add<MultiScroller>("layers", scroller.transform);
 			var refer = layers.gameObject.AddComponent<SectionResourceRefer>();
 			refer.target = firstSection;
 			refer.fieldName = "scroller";
 			anchor = firstSection.resourceNode.GetComponentInChildren<ScrollerAnchor>(true);
 			near = Group(layers, anchor, new ScrollGroup { newXCalMethod = true, speedX = 0.5f });
+			far = Group(layers, anchor, new ScrollGroup { speedX = 0.5f });
 			clouds = Group(layers, anchor, new ScrollGroup { autoScroll = true, speedX = -100, speedY = 50 });
 			clouds.UpLimitTrans = Go("up", layers.transform, 0, 20).transform;
 			clouds.DownLimitTrnas = Go("down", layers.transform, 0, -20).transform;
@@ -118,12 +120,15 @@ public class WorldTests : GameTest {
 		Assert.Equal(x - 100, cloud.localPosition.x, 2);
 		Assert.Equal(20, cloud.localPosition.y);
 
+		layers.ResetPage();
 		Hold(KeyCode.D, () => X(hero) > 1800, 4);
 		Engine.Run(2f);
 		float moved = 0.5f * (X(cam) - X(anchor));
-		// Half the camera's move behind; the leftmost page wrapped right.
-		foreach (ScrollPage p in near.pages) Assert.Equal(240, ((p.trans.localPosition.x + moved) % 800 + 800) % 800, 1);
+		// Half the camera's move behind, by either formula; the leftmost page wrapped right.
+		foreach (ScrollGroup g in new[] { near, far })
+			foreach (ScrollPage p in g.pages) Assert.Equal(240, ((p.trans.localPosition.x + moved) % 800 + 800) % 800, 1);
 		Assert.True(near.pages[0].trans.localPosition.x > near.pages[3].trans.localPosition.x);
+		Assert.True(far.pages[0].trans.localPosition.x > far.pages[3].trans.localPosition.x);
 	}
 
 	[Fact]
