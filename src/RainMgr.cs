@@ -259,7 +259,10 @@ public class RainMgr : MonoBehaviour {
 				}	
 			}
 
-			dropTimer = 0;
+			if (dropTimer > dropInterval)
+			{
+				dropTimer = 0;
+			}
 		}
 
 		if(generateFakeLakeDrop)
@@ -289,7 +292,10 @@ public class RainMgr : MonoBehaviour {
 				}	
 			}
 			
-			lakeDropTimer = 0;
+			if (lakeDropTimer > dropInterval)
+			{
+				lakeDropTimer = 0;
+			}
 		}
 	}
 }

@@ -332,6 +332,11 @@ public class WorldTests : GameTest {
 		Assert.True(sound.IsSfxPlaying("rainDrop"));
 		Assert.Contains(pool.GetComponentsInChildren<Rain>(true), r => !r.gameObject.activeSelf);
 		Assert.Contains(cam.GetComponentsInChildren<Animator>(), a => a.name == "raindrop");
+		// Below one a frame, both kinds of splash still come.
+		rain.SetDropDensity(20);
+		Engine.Run(1f);
+		Assert.Contains(cam.GetComponentsInChildren<Animator>(), a => a.name == "raindrop");
+		Assert.Contains(Object.FindObjectsOfType<Animator>(), a => a.name == "raindropEffect");
 	}
 
 	[Fact]
