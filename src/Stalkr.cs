@@ -199,19 +199,27 @@ public class Stalkr : MonoBehaviour, ILevelItem
             curtainAnimator.SetTrigger("hide");
             SoundMgr.Instance.PlaySfx("BambooCurtain_2", 0.5f, false);
         }
-        // Moves on both axes to hideTransform, unlike the x-only moves in Update.
+        // Moves on both axes to hideTransform, unlike the x-only moves in Update. A move still
+        // running is ended first, so its callback cannot show it again.
+        myTrans.DOKill();
         myTrans.DOMove(hideTransform.position, 1);
 
     }
 
     public void OnReset()
     {
+        // A move or state change still pending is ended, so it cannot undo the reset.
+        myTrans.DOKill();
+        StopAllCoroutines();
         // Only x returns to the spawn value. y is kept as it is.
         myTrans.position = new Vector2(orignalXPos, myTrans.position.y);
         leftHead.GetComponent<SpriteRenderer>().sortingOrder = leftHeadOrder;
         rightHead.SetActive(false);
         leftHead.SetActive(false);
-        curtainAnimator.Play("static");
+        if (curtainAnimator != null)
+        {
+            curtainAnimator.Play("static");
+        }
         on = true;
         // Clearing this makes the next trigger replay the curtain rise.
         firstShow = false;

@@ -273,6 +273,15 @@ public class WorldTests : GameTest {
 		Tap(KeyCode.R);
 		Assert.Equal(new Vector3(1200, -300, 0), hand.transform.position);
 		Assert.True(In(curtain, "static"));
+		// Without a curtain, a reset during the rise ends it and the rise starts over.
+		hand.curtainAnimator = null;
+		Engine.Run(1.5f);
+		Hold(KeyCode.D, () => X(hero) > 820, 3);
+		Engine.Run(0.25f);
+		Tap(KeyCode.R);
+		Engine.Run(0.3f);
+		Assert.False(hand.hand.activeSelf);
+		Until(() => hand.hand.activeSelf, 1);
 	}
 
 	static SpriteRenderer Light(Transform parent, int order, float alpha) {
