@@ -35,6 +35,7 @@ public class FireLuancherFire : MonoBehaviour ,ILevelItem {
 	bool fireByPlayer;
 
 	bool disappearing;
+	Sequence disappearSequence;
 
 	public bool isFireByPlayer() {
 		return fireByPlayer;
@@ -104,6 +105,10 @@ public class FireLuancherFire : MonoBehaviour ,ILevelItem {
 	}
 
 	public void Reset() {
+		// A disappear still pending would pool the object again, maybe after it is reused.
+		if(disappearSequence != null) {
+			disappearSequence.Kill();
+		}
 		disappearTimer = 0;
 		sprite.color = Color.white;
 		absorbed = false;
@@ -147,6 +152,7 @@ public class FireLuancherFire : MonoBehaviour ,ILevelItem {
 			s.AppendCallback(delegate {
 				OnReset();
 			});
+			disappearSequence = s;
 		}
 	}
 

@@ -103,6 +103,26 @@ public class HazardTests : GameTest {
 	}
 
 	[Fact]
+	public void ShotThatExpiresWhileFadingOnTheFloorIsNotPooledAgainOnceReused() {
+		FireLauncher down = null;
+		InFirstSection(() => {
+			Pool();
+			down = Add<FireLauncher>("down", block.transform, 3000, 300);
+			down.transform.rotation = Quaternion.Euler(0, 0, -90);
+			down.behaviour = FireLauncher.Behaviour.autoRotate;
+			down.fireInterval = 0.7f;
+			down.fireSpeed = 600;
+			down.defaultFireDisappearTime = 0.6f;
+		}, 0);
+		Until(() => Object.FindObjectOfType<FireLuancherFire>() != null);
+		FireLuancherFire shot = Object.FindObjectOfType<FireLuancherFire>();
+		// Floor at 0.5 s, pooled at 0.6 s while its 0.3 s fade runs, fired again at 0.7 s.
+		Engine.Run(1f);
+		Assert.True(shot.gameObject.activeSelf);
+		Assert.InRange(shot.transform.position.y, 0, 300);
+	}
+
+	[Fact]
 	public void FireAttackableIsBrokenByLauncherFireAndBackOnReset() {
 		FireAttackable door = null;
 		GameObject piece = null;
