@@ -24,6 +24,7 @@ public class LightSensor : MonoBehaviour {
 
 	private int playerFireOrder;
 	private int playerFireLightOrder;
+	private Tween maskFadeOut;
 
 	public void ResetLights() {
 		cameraMask.enabled = false;
@@ -45,6 +46,9 @@ public class LightSensor : MonoBehaviour {
 			// lighting.
 			if(other.transform.position.x < transform.position.x) {
 
+				if(maskFadeOut != null) {
+					maskFadeOut.Kill();
+				}
 				cameraMask.enabled = true;
 				var color = Color.black;
 				color.a = 0;
@@ -77,9 +81,9 @@ public class LightSensor : MonoBehaviour {
 		var tag = other.gameObject.tag;
 		if (tag == "Player") {
 			if(other.transform.position.x < transform.position.x) {
-				// The mask is switched off only after its fade finishes, so a new entry during the
-				// fade can be undone by this callback.
-				cameraMask.DOFade(0,duration).OnComplete(()=>{
+				// The mask is switched off only after its fade finishes; a new entry ends the fade
+				// first.
+				maskFadeOut = cameraMask.DOFade(0,duration).OnComplete(()=>{
 					cameraMask.enabled = false;
 				});
 
