@@ -54,6 +54,11 @@ public class BossEP1 : MonoBehaviour, ITransitable, IArearTriggerable, ILevelIte
             else
                 break;
         }
+        // The exited clones are destroyed; only the templates in behaviourMap stay.
+        foreach(Component clone in transform.GetComponentsInChildren(typeof(IBossBehaviour))) {
+            if(!behaviourMap.ContainsValue((IBossBehaviour)clone))
+                Destroy(clone.gameObject);
+        }
         actionTimer = 0;
         GenerateAction();
     }
