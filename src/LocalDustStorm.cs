@@ -121,7 +121,7 @@ public class LocalDustStorm : MonoBehaviour,ILevelItem {
 					ps.enableEmission = false;
 				boxCollider.enabled = false;
 				if(sprite != null) {
-					sprite.DOColor(Color.black,transitionTime).OnComplete(()=>{
+					sprite.DOFade(0,transitionTime).OnComplete(()=>{
 						sprite.color = new Color(sprite.color.r,sprite.color.g,sprite.color.b,0);
 					});
 				}
