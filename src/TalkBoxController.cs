@@ -193,8 +193,8 @@ public class TalkBoxController : ITalkBoxController
                         break;
                     case SentenceEvent.SentenceEventType.ENABLETIPS:
                         bool enableTips = (bool)param["enable"];
-                        // The null check covers a missing handler, not a missing targetGo.
-                        TalkrContrlTipsHandler tipsHandler = targetGo.GetComponent<TalkrContrlTipsHandler>();
+                        // A talk without a target has no handler to set.
+                        TalkrContrlTipsHandler tipsHandler = targetGo != null ? targetGo.GetComponent<TalkrContrlTipsHandler>() : null;
                         if (tipsHandler != null)
                         {
                             tipsHandler.SetCanDoTipsAction(enableTips);
@@ -203,11 +203,17 @@ public class TalkBoxController : ITalkBoxController
                     case SentenceEvent.SentenceEventType.SENDMESSAGE:
                         string methodName = (string)param["methodName"];
                         object obj = param["parameters"];
-                        targetGo.SendMessage(methodName, obj);
+                        if(targetGo != null)
+                        {
+                            targetGo.SendMessage(methodName, obj);
+                        }
                         break;
                     case SentenceEvent.SentenceEventType.CHANGESTATE:
                         string state = (string)param["state"];
-                        targetGo.SendMessage("ChangeActionState", state);
+                        if(targetGo != null)
+                        {
+                            targetGo.SendMessage("ChangeActionState", state);
+                        }
                         break;
                     default:
                         break;

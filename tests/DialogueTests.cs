@@ -143,6 +143,21 @@ public class DialogueTests : GameTest {
 	}
 
 	[Fact]
+	public void TalkWithoutATargetSkipsTheTargetsEvents() {
+		Scene();
+		SelfTalkbox self = (SelfTalkbox)GameScene.talkr.selfBox;
+		GameScene.talkr.StartTalk(TalkBox.TalkboxType.Other, "FatBoy.Meet");
+		Engine.Run(1f);
+		Tap(KeyCode.J);
+		Engine.Run(1f);
+		Assert.Equal("I will help you.", self.texts[0].text);
+		Tap(KeyCode.J);
+		Engine.Run(1.6f);
+		Assert.Equal("Great! Follow me!", Said);
+		Assert.True(GameScene.input.IsChannelOpen(GameScene.hero));
+	}
+
+	[Fact]
 	public void NpcWalksItsTrackTalksAtItsTipAndLeaves() {
 		NPCPlayer npc = null;
 		GameObject nextTips = null;
