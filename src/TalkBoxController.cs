@@ -160,6 +160,7 @@ public class TalkBoxController : ITalkBoxController
                             if (localized)
                             {
                                 sentence.content = seq.contents[index].LocalizedContent;
+                                sentence.localizedID = seq.contents[index].localizedID;
                                 seq.contents[index].content = sentence.content;
                             }
                             else
@@ -175,7 +176,7 @@ public class TalkBoxController : ITalkBoxController
                                 ((SelfTalkbox)box).ScaleSlot(this.box.OptionIndex, new Vector2(0, 0), 0.2f, null);
                                 if (localized)
                                 {
-                                    box.RenderChars(new string[] { sentence.content, sentence.content });
+                                    box.RenderChars(new string[] { seq.contents[0].LocalizedContent, seq.contents[1].LocalizedContent });
                                 }
                                 else
                                 {

@@ -143,6 +143,25 @@ public class DialogueTests : GameTest {
 	}
 
 	[Fact]
+	public void LocalizedChangedOptionKeepsTheOtherOption() {
+		Scene();
+		SelfTalkbox self = (SelfTalkbox)GameScene.talkr.selfBox;
+		// The second reply turns into a hidden third one when focused.
+		MessageStream ms = GameScene.messages.GetMessageStream();
+		ms.SetSection("Lake");
+		Sentence lake = ms.CurrSeq.contents[0];
+		ms.SetSection("FatBoy.Choice");
+		ms.CurrSeq.contents.Add(lake);
+		ms.CurrSeq.contents[1].sentenceFocusEvent[0].parameters["targetIndex"] = 2;
+		GameScene.talkr.localized = true;
+		GameScene.talkr.StartTalk(TalkBox.TalkboxType.Self, "FatBoy.Choice");
+		Engine.Run(1f);
+		Tap(KeyCode.D);
+		Engine.Run(0.3f);
+		Assert.Equal("I will help you.|The lake is calm at night.", self.texts[0].text + "|" + self.texts[1].text);
+	}
+
+	[Fact]
 	public void TalkWithoutATargetSkipsTheTargetsEvents() {
 		Scene();
 		SelfTalkbox self = (SelfTalkbox)GameScene.talkr.selfBox;
