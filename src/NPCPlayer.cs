@@ -372,13 +372,12 @@ public class NPCPlayer : StateMachineBehaviour, ILevelItem, ITalkable {
 		seq.AppendInterval (resetTime);
 		seq.AppendCallback (() => {
 			collider.enabled = true;
-			// Without a proxy the animator is never re-enabled here.
 			if (proxyAnimator != null) {
 				proxyAnimator.Play ("FatboyMoveWithTrack", -1, 0);		
-				animator.enabled = true;
-				ChangeState(FatBoyState.run, "override");
-				inBattle = true;
 			}
+			animator.enabled = true;
+			ChangeState(FatBoyState.run, "override");
+			inBattle = true;
 		});
 	}
 

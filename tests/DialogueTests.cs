@@ -235,6 +235,20 @@ public class DialogueTests : GameTest {
 		Assert.False(npc.gameObject.activeSelf);
 	}
 
+	[Fact]
+	public void NpcWithoutAProxyRunsAgainAfterAReset() {
+		NPCPlayer npc = null;
+		Scene(() => {
+			npc = Npc("FatBoy.Again", TalkableType.Talk, 400);
+			Object.DestroyImmediate(npc.transform.parent.GetComponent<NPCPlayerProxy>());
+		}, 0.5f);
+		npc.StartBattle();
+		GameScene.logic.Reset();
+		Engine.Run(1.5f);
+		Assert.True(npc.GetComponent<Animator>().enabled);
+		Assert.Equal(NPCPlayer.FatBoyState.run, npc.GetState());
+	}
+
 	static ControlTips Tip<T>(float x, bool selfTrigger) where T : ControlTipsActionHandler {
 		GameObject go = GameScene.Go(typeof(T).Name, GameScene.block.transform, x, 0);
 		go.tag = "ControlTips";
