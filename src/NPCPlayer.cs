@@ -48,6 +48,8 @@ public class NPCPlayer : StateMachineBehaviour, ILevelItem, ITalkable {
 	float footStepInterval = 0.2f;
 	float freezeTimeSelf;
 	float freezeTimeProxy;
+	int freezeStateSelf;
+	int freezeStateProxy;
 	public float resetTime = 1f;
 	public int originalDir = 1;
 	public float gotoNextSectionTime = 3f;
@@ -397,22 +399,22 @@ public class NPCPlayer : StateMachineBehaviour, ILevelItem, ITalkable {
 
 	public void OnPause (bool isPause) {
 		if (isPause) {
-			animator.enabled = false;
 			// Stores normalized clip time because the animator may lose its place while disabled;
 			// resume replays the same state from that time.
+			freezeStateSelf = animator.GetCurrentAnimatorStateInfo(0).fullPathHash;
 			freezeTimeSelf = animator.GetCurrentAnimatorStateInfo(0).normalizedTime;
+			animator.enabled = false;
 			if (proxyAnimator != null) {
-				proxyAnimator.enabled = false;
+				freezeStateProxy = proxyAnimator.GetCurrentAnimatorStateInfo(0).fullPathHash;
 				freezeTimeProxy = proxyAnimator.GetCurrentAnimatorStateInfo(0).normalizedTime;
+				proxyAnimator.enabled = false;
 			}
 		} else {
 			animator.enabled = true;
-			var state = animator.GetCurrentAnimatorStateInfo(0);
-			animator.Play (state.fullPathHash, 0, freezeTimeSelf);
+			animator.Play (freezeStateSelf, 0, freezeTimeSelf);
 			if (proxyAnimator != null) {
 				proxyAnimator.enabled = true;
-				state = proxyAnimator.GetCurrentAnimatorStateInfo(0);
-				proxyAnimator.Play (state.fullPathHash, 0, freezeTimeProxy);
+				proxyAnimator.Play (freezeStateProxy, 0, freezeTimeProxy);
 			}
 		}
 	}
