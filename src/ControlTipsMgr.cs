@@ -34,6 +34,8 @@ public class ControlTipsMgr : MonoBehaviour
         if(tips != null)
         {
             Debug.Log("ControlTipsMgr [ShowTips]");
+            // A hide still fading would disable the content and clear the state after this show.
+            tips.tipsContent.DOKill();
             if(!tips.tipsContent.enabled)
             {
                 tips.tipsContent.enabled = true;

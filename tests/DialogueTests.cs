@@ -307,6 +307,16 @@ public class DialogueTests : GameTest {
 		Engine.Run(0.5f);
 		Assert.False(callbackTips.IsShowed);
 		Assert.Equal(1, events);
+		// Out of a tip and back in within its fade: the earlier hide does not undo the new show.
+		Vector3 outside = GameScene.hero.transform.position;
+		GameScene.hero.transform.position = eventTips.transform.position;
+		Engine.Run(0.5f);
+		GameScene.hero.transform.position = outside;
+		Engine.Run(0.1f);
+		GameScene.hero.transform.position = eventTips.transform.position;
+		Engine.Run(0.5f);
+		Assert.True(eventTips.IsShowed);
+		Assert.True(eventTips.tipsContent.enabled);
 
 		// MessageTrigger: a body tagged SHI walks in, out and in again; the talk starts once.
 		Engine.Load(() => {
