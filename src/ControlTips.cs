@@ -65,8 +65,10 @@ public class ControlTips : MonoBehaviour {
 	}
         if (other.CompareTag("Player"))
         {
-		// Clears the current prompt on exit, whichever prompt was current.
-		ControlTipsMgr.Instance.SetCurrTips(null);
+		// Clears the current prompt on exit only when it is this one.
+		if(ControlTipsMgr.Instance.GetCurrTips() == this) {
+			ControlTipsMgr.Instance.SetCurrTips(null);
+		}
 		ControlTipsMgr.Instance.HideTips(this,0.2f);
         }
     }
