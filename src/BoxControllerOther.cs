@@ -42,7 +42,8 @@ public class BoxControllerOther : TalkBoxController, IInputEventHandler
             this.state = BoxControlState.WAITING;
             ProcessSentenceEvent(ms.CurrSeq, currSentence, currSentence.sentenceStartEvent);
         });
-        triggerInput = false;
+        // The first line may already be the last one before a choice.
+        triggerInput = ms.CurrSeq.choices != null && ms.CurrSeq.contents[ms.CurrSeq.contents.Count - 1] == currSentence;
         this.tirggerInputTimer = 0;
     }
 
