@@ -222,6 +222,7 @@ public class GameLogicMgr : MonoBehaviour {
 	
 	public void PushSection(LogicSection section, bool needMask = false, float fadeinTime = 0, float fadeoutTime = 2) {
 		if (currSection != null) {
+			LogicSection prevSection = _currSection;
 			_currSection.OnSectionLeave(section);
 			if (needMask) {
 				InputMgr.Instance.EnableInput(playerController, false);
@@ -240,7 +241,7 @@ public class GameLogicMgr : MonoBehaviour {
 			}
 
 			_currSection = section;
-            section.OnSectionEnter(currSection);
+            section.OnSectionEnter(prevSection);
 		} else {
 			_currSection = section;
 			section.OnSectionEnter(null);
@@ -273,10 +274,11 @@ public class GameLogicMgr : MonoBehaviour {
 
 	private void _PushSection(GameSection section) {
 		if (_currGameSection != null) {
+			GameSection prevSection = _currGameSection;
 			_currGameSection.OnSectionLeave(section);
 			_currGameSection = section;
 			if (!section.isEnd) {
-				section.OnSectionEnter(_currGameSection);
+				section.OnSectionEnter(prevSection);
 				section.SetupFirtBlock();
 			}
 		} else {

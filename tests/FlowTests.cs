@@ -6,6 +6,11 @@ using Xunit;
 
 // The host's scene (GameScene.Build) driven by frames and keys, from the title on.
 public class FlowTests : GameTest {
+	class Entered : GameSection {
+		public GameSection from;
+		public override void OnSectionEnter(GameSection section) { from = section; base.OnSectionEnter(section); }
+	}
+
 	[Fact]
 	public void IntegratorMovesWithTheFrameTime() {
 		Integrator integrator = null;
@@ -171,10 +176,11 @@ public class FlowTests : GameTest {
 
 	[Fact]
 	public void PushSectionSwapsUnderTheMaskAndAnEndSectionEndsTheGame() {
-		GameSection next = null, end = null;
+		Entered next = null;
+		GameSection end = null;
 		Engine.Load(() => {
 			GameScene.Build();
-			next = GameScene.Add<GameSection>("NextSection", GameScene.logic.transform);
+			next = GameScene.Add<Entered>("NextSection", GameScene.logic.transform);
 			GameScene.Section(next, 10000, 240, 9000, 14000, -300, 1500);
 			LevelBlock block = Block(next, 0, 10000);
 			Ground(block.transform);
@@ -195,6 +201,7 @@ public class FlowTests : GameTest {
 		Assert.Same(GameScene.firstSection, GameScene.logic.currGameSection);
 		Engine.Run(0.1f);
 		Assert.Same(next, GameScene.logic.currGameSection);
+		Assert.Same(GameScene.firstSection, next.from);
 		Assert.False(GameScene.firstSection.resourceNode.activeSelf);
 		Assert.Equal(10000f, GameScene.hero.transform.position.x);
 		// A key held down before the input comes back at 5 s is not seen; one pressed after is.

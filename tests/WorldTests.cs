@@ -12,6 +12,11 @@ public class WorldTests : GameTest {
 		public override void OnLeave(LogicScene s, int p) { log += "-"; }
 	}
 
+	class Title : LogicSectionTitle {
+		public LogicSection from;
+		public override void OnSectionEnter(LogicSection section) { from = section; base.OnSectionEnter(section); }
+	}
+
 	static float X(Component c) => c.transform.position.x;
 
 	static void Hold(KeyCode key, System.Func<bool> until, float seconds) {
@@ -32,7 +37,7 @@ public class WorldTests : GameTest {
 	[Fact]
 	public void FirstLogicSectionLoadsAndPushesTheNext() {
 		LogicSectionFirst first = null;
-		LogicSectionTitle next = null;
+		Title next = null;
 		Step a = null, b = null;
 		var logo = new Material(null);
 		Engine.Load(() => {
@@ -43,7 +48,7 @@ public class WorldTests : GameTest {
 			a = Add<Step>("a", first.transform);
 			b = Add<Step>("b", first.transform);
 			b.gameObject.SetActive(false);
-			next = Add<LogicSectionTitle>("next", logic.transform);
+			next = Add<Title>("next", logic.transform);
 			next.sectionName = "Next";
 			next.titleLogo = Add<UITexture>("logo", next.transform);
 			next.titleLogo.material = logo;
@@ -56,6 +61,7 @@ public class WorldTests : GameTest {
 			Resources.Register("Next", res.gameObject);
 		});
 		Until(() => logic.currSection == next && !first.gameObject.activeSelf, 0.1f);
+		Assert.Same(first, next.from);
 		Engine.Run(0.5f);
 		Assert.InRange(logo.GetColor("_TintColor").a, 0.4f, 0.6f);
 		Engine.Run(1f);
