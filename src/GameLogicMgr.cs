@@ -121,7 +121,7 @@ public class GameLogicMgr : MonoBehaviour {
 		GameObject go = (GameObject)resourceRequest.asset;
 		GameObject goInstance = GameObject.Instantiate<GameObject>(go);
 		if (callback != null) {
-			callback(go);
+			callback(goInstance);
 		}
 	}
 

@@ -83,6 +83,11 @@ public class WorldTests : GameTest {
 		cam.SetTargetTrans(Go("far", null, 9000, -9000).transform);
 		Engine.Step();
 		Assert.Equal(new Vector3(1040, -460, -10), cam.transform.position);
+		// The load hands its callback the instance it made, not the prefab.
+		GameObject loaded = null;
+		logic.StartCoroutine(logic.LoadSectionAsync("Next", go => loaded = go));
+		Until(() => loaded != null, 1);
+		Assert.True(loaded.activeInHierarchy);
 	}
 
 	// Four 800-wide pages, and their places in the anchor.
