@@ -102,11 +102,11 @@ public class GameLogicMgr : MonoBehaviour {
 		sections = GetComponentsInChildren(typeof(GameSection), true);
 		foreach (Component component in sections) {
 			GameSection section = (GameSection)component;
+			// The dictionary key is the GameObject name. Add throws if two sections share a name.
+			section.sectionName = section.gameObject.name;
 			if (GameSectionDic.ContainsKey(section.sectionName)) {
 				Debug.LogError("key already exist! key: " + section.sectionName);
 			}
-			// The dictionary key is the GameObject name. Add throws if two sections share a name.
-			section.sectionName = section.gameObject.name;
 			gameSectionDic.Add(section.sectionName, section);
 		}
 	}
@@ -139,10 +139,10 @@ public class GameLogicMgr : MonoBehaviour {
 		Dictionary<string, GameSection> dic = new Dictionary<string, GameSection>();
 		foreach (Component component in sections) {
 			GameSection section = (GameSection)component;
+			section.sectionName = section.gameObject.name;
 			if (dic.ContainsKey(section.sectionName)) {
 				Debug.LogError("key already exist! key: " + section.sectionName);
 			}
-			section.sectionName = section.gameObject.name;
 			dic.Add(section.sectionName, section);
 		}
 
