@@ -36,6 +36,7 @@ public class LogicSectionFirst : LogicSection
 		}
 		else
 		{
+			isSectionResourceLoaded = false;
 			StartCoroutine(GameLogicMgr.Instance.LoadSectionAsync(defaultNextSectionName, (go) =>
 			{
 				isSectionResourceLoaded = true;
@@ -80,6 +81,7 @@ public class LogicSectionFirst : LogicSection
 				ls = GameLogicMgr.Instance.GetSection(defaultNextSectionName);
 			}
 
+			isSectionResourceLoaded = false;
 			GameLogicMgr.Instance.PushSection(ls, false, 0, 2);
 		}
 	}
