@@ -62,15 +62,15 @@ public class MenuController : MonoBehaviour, IInputEventHandler {
 				InputMgr.Instance.EnableInput(GameLogicMgr.Instance.playerController, true);
 			}
 			InputMgr.Instance.UnRegisterInputEventHandler(this);
-			if (doneCallback != null)
-			{
-				doneCallback();
-			}
 			// Clears the global menu references, so MenuMgr reports no menu until another one is
 			// shown.
 			MenuMgr.Instance.currMenu = null;
 			MenuMgr.Instance.dialogController = null;
 			MenuMgr.Instance.menuCount -= 1;
+			if (doneCallback != null)
+			{
+				doneCallback();
+			}
 		});
 	}
 

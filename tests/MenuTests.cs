@@ -114,6 +114,7 @@ public class OtherMenuTests : GameTest {
 		ImageBaseMenu plain = null;
 		ImageDescriptionBaseMenu desc = null;
 		GameObject hero = null;
+		BaseMenuLauncher second = null;
 		Engine.Load(() => {
 			GameScene.Add<GameLogicMgr>("GameLogicMgr").debug = true;
 			// The option key is one that InputMgr passes on while a menu other than the pause menu is open.
@@ -127,7 +128,7 @@ public class OtherMenuTests : GameTest {
 			plain = Menu<ImageBaseMenu>("plain", out first.controller);
 			first.dialog = plain;
 			first.dissmissKeys = new[] { KeyCode.J };
-			BaseMenuLauncher second = GameScene.Add<BaseMenuLauncher>("launcher2");
+			second = GameScene.Add<BaseMenuLauncher>("launcher2");
 			desc = Menu<ImageDescriptionBaseMenu>("desc", out second.controller);
 			second.BaseMenu = desc;
 			second.dissmissKeys = new[] { KeyCode.J };
@@ -166,6 +167,12 @@ public class OtherMenuTests : GameTest {
 		MenuTests.Tap(KeyCode.J, 1.1f);
 		Assert.False(desc.content.gameObject.activeSelf);
 		Assert.Null(MenuMgr.Instance.currMenu);
+
+		// A dismiss whose callback opens the next menu: that menu is the current one.
+		MoveTo(0);
+		MenuMgr.Instance.DissmissMenu(plain, second.Launch);
+		Engine.Run(0.6f);
+		Assert.Same(desc, MenuMgr.Instance.currMenu);
 	}
 }
 
