@@ -119,7 +119,8 @@ public class InputMgr : MonoBehaviour {
 			var handler = freeList[i];
 
 			handlers.Remove(handler);
-			if (channel.ContainsKey (handler))
+			// A handler registered again before this runs is still in the list and keeps its entry.
+			if (channel.ContainsKey (handler) && !handlers.Contains (handler))
 				channel.Remove (handler);
 			freeList.RemoveAt(i);
 		}

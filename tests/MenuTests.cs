@@ -173,6 +173,12 @@ public class OtherMenuTests : GameTest {
 		MenuMgr.Instance.DissmissMenu(plain, second.Launch);
 		Engine.Run(0.6f);
 		Assert.Same(desc, MenuMgr.Instance.currMenu);
+		// A menu opened by the callback through the same controller still takes its keys.
+		MenuMgr.Instance.DissmissMenu(desc, () => MenuMgr.Instance.ShowMenu(second.controller, plain, new[] { KeyCode.J }, false));
+		Engine.Run(1.1f);
+		Assert.True(plain.content.gameObject.activeSelf);
+		MenuTests.Tap(KeyCode.J, 1.1f);
+		Assert.False(plain.content.gameObject.activeSelf);
 	}
 }
 
