@@ -17,13 +17,17 @@ public class TimeMgr : SingletonMonoBehaviourClass<TimeMgr>
 
     private float _deltaTime;
     /// <summary>
-    /// Returns Unity's Time.deltaTime, so mode, fixDeltaTime and the clamped value in _deltaTime
-    /// have no effect here.
+    /// In Fix mode returns the fixed step set at Start; otherwise Unity's Time.deltaTime, so the
+    /// clamped value in _deltaTime has no effect here.
     /// </summary>
     public float deltaTime
     {
         get
         {
+            if (mode == TimeCountMode.Fix)
+            {
+                return _deltaTime;
+            }
             return Time.deltaTime;
         }
     }

@@ -26,6 +26,22 @@ public class FlowTests : GameTest {
 		Assert.Equal(-30.5f, pos.y, 3);
 	}
 
+	[Fact]
+	public void IntegratorMovesByTheFixedStepInFixMode() {
+		Integrator integrator = null;
+		Engine.Load(() => {
+			TimeMgr time = new GameObject("time").AddComponent<TimeMgr>();
+			time.mode = TimeMgr.TimeCountMode.Fix;
+			time.fixDeltaTime = 0.01f;
+			integrator = new GameObject("leaf").AddComponent<Integrator>();
+		});
+		integrator.accel = new Vector2(0f, -60f);
+		Engine.Step();
+		Vector2 pos = integrator.Integrate(Vector2.zero);
+		Assert.Equal(-0.6f, integrator.vel.y, 4);
+		Assert.Equal(-0.006f, pos.y, 5);
+	}
+
 	// A key once the logo is in, then the three wake-up presses, each once the previous step is done.
 	internal static void ToPlay() {
 		Until(() => GameScene.title.logo.color.a >= 1, 12);
