@@ -210,6 +210,7 @@ public class SoundMgr: MonoBehaviour
                 }
                 else
                 {
+                    source.DOKill();
                     source.volume = volume;
                     source.Play();
                 }

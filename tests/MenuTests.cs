@@ -242,5 +242,15 @@ public class SoundTests : GameTest {
 		Assert.InRange(forest.volume, 0.2f, 0.95f);
 		Engine.Run(1.5f);
 		Assert.Equal(1f, forest.volume, 3);
+
+		// A loop played again while its stop's fade-out runs plays on at its volume.
+		AudioSource rain = sound.GetAudioSource("rainDrop");
+		sound.PlaySfx("rainDrop", 0.8f, true);
+		sound.StopSfx("rainDrop", 2);
+		Engine.Run(1);
+		sound.PlaySfx("rainDrop", 0.8f, true);
+		Engine.Run(1.5f);
+		Assert.True(rain.isPlaying);
+		Assert.Equal(0.8f, rain.volume, 3);
 	}
 }
