@@ -218,9 +218,9 @@ public class SoundMgr: MonoBehaviour
             else
             {
                 source.volume = volume;
-                // One-shots overlap on the same source. The clip plays at source.volume times the
-                // scale, so 0.5 gives 0.25.
-                source.PlayOneShot(sfxTable[name].clip,volume);
+                // One-shots overlap on the same source. The clip plays at source.volume, with no
+                // further scale.
+                source.PlayOneShot(sfxTable[name].clip,1f);
             }
         }
     }
