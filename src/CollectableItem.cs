@@ -14,7 +14,7 @@ public class CollectableItem : MonoBehaviour, ILevelItem {
 	/// completes.
 	/// </summary>
 	void OnTriggerEnter2D(Collider2D other) {
-		if (other.CompareTag("Player"))	{
+		if (other.CompareTag("Player") && !collected)	{
 			collected = true;
 			GameLogicMgr.Instance.Pause(true, false);
 			// move the picking animation to camera
