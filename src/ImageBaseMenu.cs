@@ -27,8 +27,7 @@ public class ImageBaseMenu : BaseMenu {
 
 	public override void OnDismiss(System.Action doneCallback)
 	{
-		// The dismiss fade uses showDuration, not dissmussDuration.
-		content.DOFade(0, showDuration).
+		content.DOFade(0, dissmussDuration).
 			OnComplete(() => {
 				// The content is hidden after the callback has run.
 				doneCallback();
@@ -37,7 +36,7 @@ public class ImageBaseMenu : BaseMenu {
         foreach (var keyTip in keyTipsGroups)
         {
 			keyTip.gameObject.SetActive(true);
-			keyTip.DOFade(0, showDuration).OnComplete(() => {
+			keyTip.DOFade(0, dissmussDuration).OnComplete(() => {
 				keyTip.gameObject.SetActive(false);
 			});
         }
