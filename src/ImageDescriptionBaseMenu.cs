@@ -45,10 +45,12 @@ public class ImageDescriptionBaseMenu : ImageBaseMenu, IInputEventHandler {
 	public override void OnDismiss(Action doneCallback)
 	{
 		inputAvailbable = false;
-		// The description is faded out only if it was fully shown; a toggle still in progress
-		// keeps running.
+		// The description is faded out once a toggle has shown it, even mid fade-in; a toggle still
+		// in progress is ended first, so its completion cannot unlock input after the dismiss.
 		if (descShowed)
 		{
+			descriptionBackground.DOKill();
+			description.DOKill();
 			descriptionBackground.DOFade(0, 1).OnComplete(()=> {
 				descriptionBackground.enabled = false;
 			});
@@ -90,12 +92,12 @@ public class ImageDescriptionBaseMenu : ImageBaseMenu, IInputEventHandler {
 				descriptionBackground.DOFade(0.7f, 1);
 
 				inputAvailbable = false;
+				descShowed = true;
 				description.gameObject.SetActive(true);
 				var a = description.color;
 				description.color = new Color(a.r, a.g, a.b, 0);
 				description.enabled = true;
 				description.DOFade(1, 1).OnComplete(()=> {
-					descShowed = true;
 					inputAvailbable = true;
 				});
 			}
