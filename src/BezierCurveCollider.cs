@@ -139,6 +139,10 @@ public class BezierCurveCollider : MonoBehaviour
 			// Negative angles are shifted into 0..360 before blending.
 			float angle1 = target.pairs[1].gradient < 0? 360 + target.pairs[1].gradient:target.pairs[1].gradient;
 			float angle0 = target.pairs[0].gradient < 0? 360 + target.pairs[0].gradient:target.pairs[0].gradient;
+			// Across 0/360 (heading down) the smaller angle is taken a turn up, so 359 and 1 blend
+			// through 0 and not through 180.
+			if(angle1 - angle0 > 180) angle0 += 360;
+			else if(angle0 - angle1 > 180) angle1 += 360;
 
 			float angle = angle1*(1 - len) + angle0 * len;
 
@@ -175,11 +179,13 @@ public class BezierCurveCollider : MonoBehaviour
 
 		//here need a epsilon , as 1 / interval maybe not integer... But whatever , It would just add a node at the end.. just produce a very small error .
 		float addY	 = 0.999f;
-		// With interval 0.25 the samples are 0, 0.25, 0.5, 0.75, 1 and 0.999, which gives five
-		// boxes, the last one very short.
-		tempList.Add(trans.InverseTransformPoint(myBezier.GetPointAtTime(addY, bezierMgr.IsFullLoop)));
-		Vector2 _t = myBezier.GetPointGradientAtTime(addY, bezierMgr.IsFullLoop);
-		angleList.Add(Mathf.Atan2(_t.y,_t.x)*Mathf.Rad2Deg + 90);
+		// Only when the loop stopped short of it: with interval 0.3 the samples are 0, 0.3, 0.6,
+		// 0.9 and 0.999; with interval 0.25 they already end at 1, which gives four boxes.
+		if((tempList.Count - 1) * interval < addY){
+			tempList.Add(trans.InverseTransformPoint(myBezier.GetPointAtTime(addY, bezierMgr.IsFullLoop)));
+			Vector2 _t = myBezier.GetPointGradientAtTime(addY, bezierMgr.IsFullLoop);
+			angleList.Add(Mathf.Atan2(_t.y,_t.x)*Mathf.Rad2Deg + 90);
+		}
 
 		//give each node`s back and forward side node`s position
 		for(int j = 0 ; j < tempList.Count; ++j){

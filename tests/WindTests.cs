@@ -99,6 +99,29 @@ public class WindTests : GameTest {
 		Assert.Equal(-16, Mixer("FastWindVolume"), 3);
 	}
 
+	static LocalWindBumper Bumper(BezierCurveManager curve, float interval) {
+		curve.gameObject.AddComponent<PolygonCollider2D>().isTrigger = true;
+		BezierCurveCollider strip = curve.gameObject.AddComponent<BezierCurveCollider>();
+		strip.width = 200; strip.interval = interval;
+		return curve.gameObject.AddComponent<LocalWindBumper>();
+	}
+
+	[Fact]
+	public void TheBumpersStripGivesProgressUpToItsEndAndTheDirectionWhereItHeadsDown() {
+		LocalWindBumper bumper = null;
+		BezierCurveManager fall = null;
+		Engine.Load(() => {
+			// Samples at 0, 0.25, ..., 1: four boxes.
+			bumper = Bumper(Curve(100), 0.25f);
+			fall = GameScene.Add<BezierCurveManager>("fall", null, 2000, 0);
+			fall.points = new[] { new Vector2(0, 0), new Vector2(40, -300), new Vector2(-40, -700), new Vector2(0, -1000) };
+			Bumper(fall, 0.1f);
+		});
+		Assert.InRange(bumper.GetOffsetFactor(null, new Vector2(1000, 600)), 0.95f, 1);
+		// Heading down, the tangent swings a little left and right of straight down.
+		for (int k = 1; k < 20; k++) Assert.True(fall.GetComponent<LocalWindBumper>().GetDir(null, fall.GetPositionAtTime(k / 20f)).y < -0.9f);
+	}
+
 	[Fact]
 	public void GlobalWindGustDrivesPowerDirectionSoundAndWavingGrass() {
 		GlobalWindGenerator wind = null;
