@@ -27,11 +27,11 @@ public class AdvancedRotator : MonoBehaviour, IArearTriggerable, ILevelItem {
 		myTrans = transform;
 
 		myTrans.rotation = Quaternion.Euler (0f, 0f, maxDegree);
-		// A quarter of timeOneCircle is one leg, from an extreme to horizontal. Example: maxDegree
-		// 30, timeOneCircle 4 gives s = 1, angularAccel = -30 and maxAngularVel = sqrt(2*30*30) ≈
-		// 42.4.
+		// A quarter of timeOneCircle is one leg, from an extreme to horizontal, so maxDegree =
+		// a*s*s/2. Example: maxDegree 30, timeOneCircle 4 gives s = 1, angularAccel = -60 and
+		// maxAngularVel = sqrt(2*60*30) = 60.
 		float s = timeOneCircle / 4f;
-		angularAccel = -maxDegree / s; 
+		angularAccel = -2f * maxDegree / (s * s); 
 		// This is the speed gained falling maxDegree from rest under angularAccel, so a leg that
 		// starts at the peak arrives at horizontal with this speed.
 		maxAngularVel = Mathf.Sqrt ( 2f * Mathf.Abs(angularAccel * maxDegree) );
@@ -96,7 +96,7 @@ public class AdvancedRotator : MonoBehaviour, IArearTriggerable, ILevelItem {
 		// Same derivation as Awake so a reset starts from rest with the original acceleration
 		// sign.
 		float s = timeOneCircle / 4f;
-		angularAccel = -maxDegree / s; 
+		angularAccel = -2f * maxDegree / (s * s); 
 		maxAngularVel = Mathf.Sqrt ( 2f * Mathf.Abs(angularAccel * maxDegree) );
 		angularVel = 0f;
 

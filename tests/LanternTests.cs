@@ -231,10 +231,10 @@ public class LanternTests : GameTest {
 			Engine.Step();
 		}
 		Input.Release(KeyCode.D);
-		// From rest under 30°/s² (AdvancedRotator's own numbers) to -30° takes 2√2 s.
-		Engine.Run(2.83f);
+		// One leg a quarter of timeOneCircle (4 s): from rest to -30° takes 2 s.
+		Engine.Run(2f);
 		Assert.InRange(swing.transform.eulerAngles.z, 328, 332);
-		Assert.InRange(turn.transform.eulerAngles.z, 250, 260);
+		Assert.InRange(turn.transform.eulerAngles.z, 175, 185);
 		Assert.InRange(fired, 10, 90);
 	}
 
