@@ -94,8 +94,8 @@ public class LanternKey : Attackable , ILevelItem {
         }
 
         // A timer of zero means no combo is running, so this hit starts the window and lights only
-        // the first lamp.
-        if (attackTimer <= 0) {
+        // the first lamp. A one-hit key's hit completes it, so it takes the branch below.
+        if (attackTimer <= 0 && attackTimes > 1) {
             startAccecpt = true;
             attackTimer = 0;
             ++attackedTimes;
@@ -112,6 +112,7 @@ public class LanternKey : Attackable , ILevelItem {
             // Each hit restarts the window, so the limit is per gap between hits, not for the
             // whole combo.
             attackTimer = 0;
+            startAccecpt = true;
             if (attackedTimes == attackTimes) {
                 Sequence mySeq = DOTween.Sequence();
                 // Blocks further hits during the 0.3s delay; afterwards it becomes available

@@ -196,6 +196,21 @@ public class LanternTests : GameTest {
 	}
 
 	[Fact]
+	public void AOneHitKeyOpensItsTargetsOnItsHit() {
+		LanternKey key = null;
+		Play(() => {
+			key = Key(false, Event());
+			key.attackTimes = 1;
+		});
+		Strikes(1);
+		Assert.True(key.lights[0].enabled);
+		Assert.Equal(1, fired);
+		// Its window runs out as a combo's does: the lamp goes off, the key takes hits again.
+		Engine.Run(1.5f);
+		Assert.True(!key.lights[0].enabled && key.Available());
+	}
+
+	[Fact]
 	public void TheKeysComboOpensTheDoorTurnsTheRotatorSwapsThePathBlowsTheLeavesAndFiresTheEvent() {
 		LanternKey key = null;
 		Play(() => World(false));
