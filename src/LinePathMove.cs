@@ -189,6 +189,7 @@ public class LinePathMove : MonoBehaviour, IDoorTriggerable, IArearTriggerable, 
         }
 
         time = len / speed;
+        keepStill = false;
 
         Vector2 newV2;
         if (param.initTrans != null)

@@ -235,6 +235,32 @@ public class LanternTests : GameTest {
 	}
 
 	[Fact]
+	public void APlatformTheKeyHeldStillMovesAgainOnAPathWithSpeed() {
+		LanternKey key = null;
+		Play(() => {
+			path = Add<LinePathMove>("path", block.transform, -600, 100);
+			path.point1Trans = Mark(-600, 100);
+			path.point2Trans = Mark(-400, 100);
+			path.speed = 250;
+			path.isRevert = true;
+			Transform up = Mark(-600, 200);
+			path.linePathParams = new[] { new LinePathParam { point1Trans = path.point1Trans, point2Trans = path.point2Trans }, new LinePathParam { speed = 400, point1Trans = up, point2Trans = Mark(-600, 600), initTrans = up } };
+			key = Key(false, path.gameObject);
+			key.triggerOnce = false;
+			key.activeIndex = 0;
+		});
+		Strikes(2);
+		Vector3 at = path.transform.position;
+		Engine.Run(1.5f);
+		Assert.Equal(at, path.transform.position);
+		key.activeIndex = 1;
+		Strikes(2);
+		Engine.Run(0.5f);
+		Assert.Equal(-600, path.transform.position.x);
+		Assert.InRange(path.transform.position.y, 300, 600);
+	}
+
+	[Fact]
 	public void TheAreaStartsTheSwingAndTheRotatorAndForwardsThePlayerToItsEnabledHandler() {
 		Play(() => World(false));
 		Rotator turn = UnityEngine.Object.FindObjectsOfType<Rotator>().First(r => r.name == "turn");
