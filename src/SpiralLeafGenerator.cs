@@ -173,6 +173,7 @@ public class SpiralLeafGenerator : GeneralGenerator, IDoorTriggerable, ILevelIte
         {
             Vector3 destination = targetPos + new Vector3(Random.Range(-this.destRangeOffset.x, this.destRangeOffset.x), Random.Range(-this.destRangeOffset.y, this.destRangeOffset.y), 0);
             var seq = DOTween.Sequence();
+            tweens.Add(seq);
             SpriteRenderer sprite = go.GetComponent<SpriteRenderer>();
 
             // The path to the destination is split into 5 equal steps; every step but the last

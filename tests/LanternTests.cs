@@ -235,6 +235,20 @@ public class LanternTests : GameTest {
 	}
 
 	[Fact]
+	public void AResetWhileTheLeavesAreBlownSpinsThemAgainAtTheSpiral() {
+		Play(() => World(false));
+		Strikes(2);
+		Engine.Run(0.5f);
+		Tap(KeyCode.R);
+		// The blown leaves are pooled and handed out again: none is carried off or pooled again.
+		for (int i = 0; i < 180; i++) {
+			Engine.Step();
+			Assert.All(leaves.GetComponentsInChildren<SpriteRenderer>(), r => Assert.True(r.transform.localPosition.magnitude < 75));
+		}
+		Assert.InRange(leaves.transform.childCount, 25, 35);
+	}
+
+	[Fact]
 	public void APlatformTheKeyHeldStillMovesAgainOnAPathWithSpeed() {
 		LanternKey key = null;
 		Play(() => {
