@@ -183,8 +183,8 @@ public class SpiralLeafGenerator : GeneralGenerator, IDoorTriggerable, ILevelIte
             float totalSubDelay = 0;
             for (int i = 0; i < 5; i++)
             {
-                // Step i starts at 0, so the first move goes to a point near the current position.
-                Vector3 dest = go.transform.position + i * segDir * segSpan;
+                // Step i ends (i+1)/5 of the way, so the last move reaches the destination.
+                Vector3 dest = go.transform.position + (i + 1) * segDir * segSpan;
                 if (i < 4)
                 {
                     dest.x += Random.Range(-blowNoiseOffset.x, blowNoiseOffset.x);
