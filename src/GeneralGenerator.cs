@@ -17,10 +17,11 @@ public class GeneralGenerator : Generator {
 	protected virtual void Start () {
 		_Start();
 
-		// With autoSetParent off, spawned objects become children of this generator itself.
+		// With autoSetParent off, spawned objects go under the parent set in the inspector, or
+		// under this generator itself when none is set.
 		if (autoSetParent) {
 			parent = transform.parent;
-		} else {
+		} else if (parent == null) {
 			parent = transform;
 		}
 	}

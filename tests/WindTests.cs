@@ -261,6 +261,22 @@ public class WindTests : GameTest {
 	}
 
 	[Fact]
+	public void AGeneratorWithoutAutoParentSpawnsUnderTheParentItWasGiven() {
+		Transform holder = null;
+		Engine.Load(() => {
+			GameScene.Build();
+			SpriteRenderer fx = GameScene.Box("Spark", GameScene.prefabs, 10, 10, Color.white, 0, 0);
+			GameScene.Add<ObjectPool>("pool").objectPrefabs = new[] { fx.gameObject };
+			holder = GameScene.Go("holder").transform;
+			GeneralGenerator gen = GameScene.Add<GeneralGenerator>("sparks", null, 500, 0);
+			gen.prefab = fx.gameObject; gen.numPerSecond = 2;
+			gen.autoSetParent = false; gen.parent = holder;
+		});
+		Engine.Run(1.1f);
+		Assert.Equal(2, holder.childCount);
+	}
+
+	[Fact]
 	public void LocalWindBlowsALanternOffItsSinePathAndALeafAlong() {
 		Lantern lantern = null;
 		Leaf leaf = null;
