@@ -76,9 +76,9 @@ public class SpawnableObject : MonoBehaviour,Generatable,IRecyclable {
 	}
 
 	public void Recycle() {
-		// The trail is fetched again here, so an object without a TrailRenderer passes null to
-		// Reset.
-		TrainRendererExtensions.Reset(GetComponent<TrailRenderer>(),this);
+		// An object without a TrailRenderer has no trail to reset.
+		if(trail != null)
+			TrainRendererExtensions.Reset(trail,this);
 		pool.PoolObject(gameObject);
 	}
 

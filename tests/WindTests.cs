@@ -277,6 +277,20 @@ public class WindTests : GameTest {
 	}
 
 	[Fact]
+	public void ATrackWithoutATrailGoesBackToThePoolAtTheEndOfItsLife() {
+		Engine.Load(() => {
+			GameScene.Build();
+			SpawnableObject track = GameScene.Add<SpawnableObject>("Track", GameScene.prefabs);
+			GameScene.Add<ObjectPool>("pool").objectPrefabs = new[] { track.gameObject };
+			DirectionalWindTrackGenerator gen = GameScene.Add<DirectionalWindTrackGenerator>("tracks");
+			gen.prefab = track.gameObject; gen.numPerSecond = 2; gen.lifeTime = 1; gen.vel = new Vector2(100, 0);
+		});
+		// Six spawned in 3 s, each living 1 s.
+		Engine.Run(3);
+		Assert.InRange(Object.FindObjectsOfType<SpawnableObject>().Length, 1, 3);
+	}
+
+	[Fact]
 	public void LocalWindBlowsALanternOffItsSinePathAndALeafAlong() {
 		Lantern lantern = null;
 		Leaf leaf = null;
