@@ -85,7 +85,7 @@ public class SinMove : MonoBehaviour, ILevelItem {
     {
         direction = 1;
         myTrans.position = originalPos;
-        initPos = originalPos;
+        SetInitPos(originalPos);
         sinDirectionTimer = 0;
         sinDirection = 1;
     }

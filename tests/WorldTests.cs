@@ -193,6 +193,8 @@ public class WorldTests : GameTest {
 		Assert.False(vine.enabled);
 		Engine.Run(0.5f);
 		Assert.Equal(new Vector3(0, 1000, 0), line.transform.position);
+		// The orbit starts again from its scene position (0.45 s after the reset).
+		Assert.InRange(Vector2.Distance(new Vector2(1100, 500), orbit.transform.position), 0, 20);
 		Engine.Run(0.6f);
 		Assert.True(vine.enabled);
 		// Off again 0.51 s after reset.
