@@ -259,16 +259,20 @@ public class Lantern : Attackable, IBlowable, IArearTriggerable, ILevelItem {
 	}
 
 	/// <summary>
-	/// Blowing stops immediately and Update is frozen for the 0.5 s until _Reset runs.
+	/// Blowing stops immediately and Update is frozen for the 0.5 s until _Reset runs. A lantern
+	/// drifting after the wind has left, or tweening back, is put on its sine path again.
 	/// </summary>
 	public void OnReset() {
+		if (beBlowed && currBlowee == null) {
+			sinmove.enabled = true;
+		}
 		beBlowed = false;
 		restting = true;
 		if (gameObject.name == "lantern (60)") {
 			Debug.Log("lantern (60) [OnReset] accel: " + integrator.accel);
 		}
 		if (pinTween != null) {
-			pinTween.Kill();
+			pinTween.Kill(true);
 		}
 		Invoke("_Reset", 0.5f);
 	}

@@ -176,6 +176,36 @@ public class LanternTests : GameTest {
 	}
 
 	[Fact]
+	public void AResetPutsALanternGlidingBackOrDriftingFromTheWindOnItsSinePath() {
+		Lantern near = null, far = null;
+		LocalDirectionalWind wind = null;
+		Play(() => {
+			wind = Add<LocalDirectionalWind>("wind", block.transform, -600, 800);
+			BoxCollider2D box = wind.gameObject.AddComponent<BoxCollider2D>();
+			box.isTrigger = true;
+			box.size = new Vector2(400, 400);
+			wind.power = 400;
+			wind.direction = Vector2.right;
+			near = Lamp<Lantern>("near", -450, 800);
+			far = Lamp<Lantern>("far", -750, 700);
+			foreach (Lantern lantern in new[] { near, far }) {
+				lantern.gameObject.AddComponent<Rigidbody2D>();
+				lantern.gameObject.AddComponent<Integrator>();
+				lantern.maxSpeedInWind = 300;
+				lantern.dampingFactor = 0.9f;
+			}
+		});
+		// Out of the gust at 1.7 s: the near one glides back onto its path, the far one drifts on.
+		Engine.Run(0.7f);
+		Assert.False(near.GetComponent<SinMove>().enabled || far.GetComponent<SinMove>().enabled);
+		// The gust dies away and the hero dies: both are back on their sine paths.
+		wind.gameObject.SetActive(false);
+		Tap(KeyCode.R);
+		Engine.Run(1f);
+		Assert.True(near.GetComponent<SinMove>().enabled && far.GetComponent<SinMove>().enabled);
+	}
+
+	[Fact]
 	public void HitsWithinTheWindowLightTheKeyAndItsComboOpensTheTargetsOnce() {
 		LanternKey key = null;
 		Play(() => key = Key(false, Event(), Event()));
