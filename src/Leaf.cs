@@ -81,7 +81,7 @@ public class Leaf : MonoBehaviour, IBlowable, IRecyclable {
 			if (scaleInAir) {
 				// Size follows selfFactor within sizeRange; the lerp factor is clamped to 0..1.
 				myTrans.localScale = Vector2.Lerp(new Vector2(sizeRange.x, sizeRange.x), new Vector2(sizeRange.y, sizeRange.y), 
-					selfFactor  / (selfFactorRange.y - selfFactorRange.x));
+					(selfFactor - selfFactorRange.x) / (selfFactorRange.y - selfFactorRange.x));
 			}
 			initScale = myTrans.localScale;
 			myTrans.localRotation = Quaternion.Euler(0, 0, initDegree);
