@@ -211,6 +211,11 @@ public class Lantern : Attackable, IBlowable, IArearTriggerable, ILevelItem {
 		base.React(dir, 0);
 
 		SinMove sinMove = GetComponent<SinMove>();
+		// A glide back onto the sine path is finished first, so the path is on again after the
+		// reaction.
+		if (pinTween != null) {
+			pinTween.Kill(true);
+		}
 		bool sinEnabled = sinMove.enabled;
 		sinMove.enabled = false;
 		Vector2 oldPos = myTrans.position;

@@ -198,6 +198,10 @@ public class LanternTests : GameTest {
 		// Out of the gust at 1.7 s: the near one glides back onto its path, the far one drifts on.
 		Engine.Run(0.7f);
 		Assert.False(near.GetComponent<SinMove>().enabled || far.GetComponent<SinMove>().enabled);
+		// Struck while gliding back, the near one is on its path again after the reaction.
+		near.React(Vector2.up);
+		Engine.Run(0.6f);
+		Assert.True(near.GetComponent<SinMove>().enabled);
 		// The gust dies away and the hero dies: both are back on their sine paths.
 		wind.gameObject.SetActive(false);
 		Tap(KeyCode.R);
