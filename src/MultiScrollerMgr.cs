@@ -30,24 +30,24 @@ public class MultiScrollerMgr : MonoBehaviour, ILevelItem
 	public void GenerateAnchor()
 	{
 		MultiScroller multiScroller = this.currScroller;
-		List<ScrollGroup> list = new List<ScrollGroup>();
+		List<ScrollGroup> anchorGroups = new List<ScrollGroup>();
 		for (int i = 0; i < multiScroller.groups.Count; i++)
 		{
 			ScrollGroup scrollGroup = multiScroller.groups[i];
-			ScrollGroup scrollGroup2 = new ScrollGroup();
+			ScrollGroup anchorGroup = new ScrollGroup();
 			for (int j = 0; j < scrollGroup.pages.Count; j++)
 			{
 				ScrollPage scrollPage = scrollGroup.pages[j];
-				ScrollPage scrollPage2 = new ScrollPage();
-				scrollPage2.initPos = scrollPage.trans.position;
-				scrollPage2.initPos.y = scrollPage2.initPos.y - base.transform.position.y;
-				scrollPage2.initPos.x = scrollPage2.initPos.x - base.transform.position.x;
-				scrollPage2.originalPos = scrollPage.trans.localPosition;
-				scrollGroup2.pages.Add(scrollPage2);
+				ScrollPage anchorPage = new ScrollPage();
+				anchorPage.initPos = scrollPage.trans.position;
+				anchorPage.initPos.y = anchorPage.initPos.y - base.transform.position.y;
+				anchorPage.initPos.x = anchorPage.initPos.x - base.transform.position.x;
+				anchorPage.originalPos = scrollPage.trans.localPosition;
+				anchorGroup.pages.Add(anchorPage);
 			}
-			list.Add(scrollGroup2);
+			anchorGroups.Add(anchorGroup);
 		}
-		this.currAnchor.groups = list;
+		this.currAnchor.groups = anchorGroups;
 	}
 
 	public void LoadCurrAnchor()
@@ -73,15 +73,15 @@ public class MultiScrollerMgr : MonoBehaviour, ILevelItem
 	{
 		for (int i = 0; i < anchor.groups.Count; i++)
 		{
-			ScrollGroup scrollGroup = anchor.groups[i];
-			for (int j = 0; j < scrollGroup.pages.Count; j++)
+			ScrollGroup anchorGroup = anchor.groups[i];
+			for (int j = 0; j < anchorGroup.pages.Count; j++)
 			{
-				ScrollPage scrollPage = scrollGroup.pages[j];
-				ScrollPage scrollPage2 = this.currScroller.groups[i].pages[j];
-				scrollPage2.initPos.y = scrollPage.initPos.y;
-				scrollPage2.initPos.x = scrollPage.initPos.x;
-				scrollPage2.originalPos = scrollPage.originalPos;
-				scrollPage2.trans.localPosition = scrollPage2.originalPos;
+				ScrollPage anchorPage = anchorGroup.pages[j];
+				ScrollPage scrollPage = this.currScroller.groups[i].pages[j];
+				scrollPage.initPos.y = anchorPage.initPos.y;
+				scrollPage.initPos.x = anchorPage.initPos.x;
+				scrollPage.originalPos = anchorPage.originalPos;
+				scrollPage.trans.localPosition = scrollPage.originalPos;
 			}
 		}
 		this.initCameraY = anchor.transform.position.y;
@@ -173,7 +173,7 @@ public class MultiScrollerMgr : MonoBehaviour, ILevelItem
 	/// </summary>
 	public void AssemblePages()
 	{
-		float num = this.ScreenWidth / 2f;
+		float halfScreenWidth = this.ScreenWidth / 2f;
 		List<ScrollGroup> groups = this.currScroller.groups;
 		foreach (ScrollGroup scrollGroup in groups)
 		{
@@ -186,19 +186,19 @@ public class MultiScrollerMgr : MonoBehaviour, ILevelItem
 			}
 			scrollGroup.pages.Clear();
 			scrollGroup.pageSnake.Clear();
-			float x = scrollGroup.sprite.bounds.size.x;
-			scrollGroup.width = x;
-			float num2 = x / 2f;
-			float num3 = this.ScreenWidth / x;
-			int num4 = (int)Mathf.Ceil(num3);
+			float spriteWidth = scrollGroup.sprite.bounds.size.x;
+			scrollGroup.width = spriteWidth;
+			float halfSpriteWidth = spriteWidth / 2f;
+			float widthRatio = this.ScreenWidth / spriteWidth;
+			int pageCount = (int)Mathf.Ceil(widthRatio);
 			// The spare page is added only when the sprite is clearly narrower than the screen. A
 			// ratio up to 1.01 keeps the rounded-up count.
-			if (num3 - 1f > 0.01f)
+			if (widthRatio - 1f > 0.01f)
 			{
-				num4++;
+				pageCount++;
 			}
-			float num5 = -num - x + num2;
-			for (int j = 0; j < num4; j++)
+			float pageX = -halfScreenWidth - spriteWidth + halfSpriteWidth;
+			for (int j = 0; j < pageCount; j++)
 			{
 				GameObject gameObject = new GameObject("page" + (j + 1));
 				gameObject.transform.parent = scrollGroup.trans;
@@ -210,8 +210,8 @@ public class MultiScrollerMgr : MonoBehaviour, ILevelItem
 				scrollPage.trans = gameObject.transform;
 				scrollGroup.pages.Add(scrollPage);
 				scrollGroup.pageSnake.Add(scrollPage);
-				gameObject.transform.localPosition = new Vector2(num5, 0f);
-				num5 += x;
+				gameObject.transform.localPosition = new Vector2(pageX, 0f);
+				pageX += spriteWidth;
 			}
 		}
 	}
@@ -229,8 +229,8 @@ public class MultiScrollerMgr : MonoBehaviour, ILevelItem
 
 	public void SetupScrollerResourceRefer()
 	{
-		SectionResourceRefer[] componentsInChildren = base.GetComponentsInChildren<SectionResourceRefer>(true);
-		foreach (SectionResourceRefer sectionResourceRefer in componentsInChildren)
+		SectionResourceRefer[] resourceRefers = base.GetComponentsInChildren<SectionResourceRefer>(true);
+		foreach (SectionResourceRefer sectionResourceRefer in resourceRefers)
 		{
 			sectionResourceRefer.DoReverseRefer();
 		}
@@ -244,26 +244,26 @@ public class MultiScrollerMgr : MonoBehaviour, ILevelItem
 		}
 		// Stays 0 in edit mode. Auto-scroll then does not move, while the delta and absolute
 		// formulas still follow the camera.
-		float num = 0f;
+		float deltaTime = 0f;
 		if (!Application.isPlaying)
 		{
 		}
 		else
 		{
-			num = SingletonMonoBehaviourClass<TimeMgr>.instance.deltaTime;
+			deltaTime = SingletonMonoBehaviourClass<TimeMgr>.instance.deltaTime;
 		}
-		float num2 = -(this.camTrans.position.x - this.lastCamPosX);
-		float num3 = -(this.camTrans.position.y - this.lastCamPosY);
-		List<ScrollGroup> list;
+		float camDeltaX = -(this.camTrans.position.x - this.lastCamPosX);
+		float camDeltaY = -(this.camTrans.position.y - this.lastCamPosY);
+		List<ScrollGroup> scrollGroups;
 		if (this.currScroller == null)
 		{
-			list = this.groups;
+			scrollGroups = this.groups;
 		}
 		else
 		{
-			list = this.currScroller.groups;
+			scrollGroups = this.currScroller.groups;
 		}
-		foreach (ScrollGroup scrollGroup in list)
+		foreach (ScrollGroup scrollGroup in scrollGroups)
 		{
 			int count = scrollGroup.pageSnake.Count;
 			// pageSnake holds the pages ordered left to right. Example: 4 pages of width 800 wrap
@@ -272,38 +272,38 @@ public class MultiScrollerMgr : MonoBehaviour, ILevelItem
 			for (int i = 0; i < scrollGroup.pages.Count; i++)
 			{
 				ScrollPage scrollPage = scrollGroup.pages[i];
-				ScrollPage scrollPage2 = scrollGroup.pageSnake[count - 1];
-				ScrollPage scrollPage3 = scrollGroup.pageSnake[0];
+				ScrollPage rightmostPage = scrollGroup.pageSnake[count - 1];
+				ScrollPage leftmostPage = scrollGroup.pageSnake[0];
 				Transform trans = scrollPage.trans;
 				this.tempPosVec3 = trans.localPosition;
 				if (scrollPage.id == scrollGroup.pageSnake[count - 1].id && this.tempPosVec3.x < this.ScreenWidth / 2f - scrollGroup.width / 2f)
 				{
-					ScrollPage scrollPage4 = scrollGroup.pageSnake[0];
-					scrollPage4.trans.localPosition = scrollPage4.trans.localPosition + new Vector3(scrollGroup.width * (float)count, 0f, 0f);
+					ScrollPage wrappedPage = scrollGroup.pageSnake[0];
+					wrappedPage.trans.localPosition = wrappedPage.trans.localPosition + new Vector3(scrollGroup.width * (float)count, 0f, 0f);
 					if (scrollGroup.newXCalMethod)
 					{
 						// Shifts the wrapped page's baseline by the same amount, so the absolute
 						// formula keeps it in its new slot.
-						scrollGroup.pages[scrollPage3.index].initPos.x = scrollGroup.pages[scrollPage3.index].initPos.x + scrollGroup.width * (float)count;
+						scrollGroup.pages[leftmostPage.index].initPos.x = scrollGroup.pages[leftmostPage.index].initPos.x + scrollGroup.width * (float)count;
 					}
 					scrollGroup.pageSnake.RemoveAt(0);
-					scrollGroup.pageSnake.Add(scrollPage4);
+					scrollGroup.pageSnake.Add(wrappedPage);
 				}
 				else if (scrollPage.id == scrollGroup.pageSnake[0].id && this.tempPosVec3.x > -this.ScreenWidth / 2f + scrollGroup.width / 2f)
 				{
-					ScrollPage scrollPage5 = scrollGroup.pageSnake[count - 1];
-					scrollPage5.trans.localPosition = scrollPage5.trans.localPosition - new Vector3(scrollGroup.width * (float)count, 0f, 0f);
+					ScrollPage wrappedPage = scrollGroup.pageSnake[count - 1];
+					wrappedPage.trans.localPosition = wrappedPage.trans.localPosition - new Vector3(scrollGroup.width * (float)count, 0f, 0f);
 					if (scrollGroup.newXCalMethod)
 					{
-						scrollGroup.pages[scrollPage2.index].initPos.x = scrollGroup.pages[scrollPage2.index].initPos.x - scrollGroup.width * (float)count;
+						scrollGroup.pages[rightmostPage.index].initPos.x = scrollGroup.pages[rightmostPage.index].initPos.x - scrollGroup.width * (float)count;
 					}
 					scrollGroup.pageSnake.RemoveAt(count - 1);
-					scrollGroup.pageSnake.Insert(0, scrollPage5);
+					scrollGroup.pageSnake.Insert(0, wrappedPage);
 				}
 				if (scrollGroup.autoScroll)
 				{
-					this.tempPosVec3.x = this.tempPosVec3.x + num * scrollGroup.speedX;
-					this.tempPosVec3.y = this.tempPosVec3.y + num * scrollGroup.speedY;
+					this.tempPosVec3.x = this.tempPosVec3.x + deltaTime * scrollGroup.speedX;
+					this.tempPosVec3.y = this.tempPosVec3.y + deltaTime * scrollGroup.speedY;
 				}
 				else
 				{
@@ -311,21 +311,21 @@ public class MultiScrollerMgr : MonoBehaviour, ILevelItem
 					{
 						// Example: speedX 0.5 with the camera 10 right of its baseline puts the
 						// page at initPos.x - 5.
-						float num4 = this.camTrans.position.x - this.initCameraX;
-						this.tempPosVec3.x = scrollPage.initPos.x - num4 * scrollGroup.speedX;
+						float camOffsetX = this.camTrans.position.x - this.initCameraX;
+						this.tempPosVec3.x = scrollPage.initPos.x - camOffsetX * scrollGroup.speedX;
 					}
 					else
 					{
-						this.tempPosVec3.x = this.tempPosVec3.x + num2 * scrollGroup.speedX;
+						this.tempPosVec3.x = this.tempPosVec3.x + camDeltaX * scrollGroup.speedX;
 					}
 					if (scrollGroup.newYCalMethod)
 					{
-						float num5 = this.camTrans.position.y - this.initCameraY;
-						this.tempPosVec3.y = scrollPage.initPos.y - num5 * scrollGroup.speedY;
+						float camOffsetY = this.camTrans.position.y - this.initCameraY;
+						this.tempPosVec3.y = scrollPage.initPos.y - camOffsetY * scrollGroup.speedY;
 					}
 					else
 					{
-						this.tempPosVec3.y = this.tempPosVec3.y + num3 * scrollGroup.speedY;
+						this.tempPosVec3.y = this.tempPosVec3.y + camDeltaY * scrollGroup.speedY;
 					}
 				}
 				// Clamping happens only when both limits are set. It compares local y values.
