@@ -279,12 +279,12 @@ public class MultiScrollerMgr : MonoBehaviour, ILevelItem
 				if (scrollPage.id == scrollGroup.pageSnake[count - 1].id && this.tempPosVec3.x < this.ScreenWidth / 2f - scrollGroup.width / 2f)
 				{
 					ScrollPage wrappedPage = scrollGroup.pageSnake[0];
-					wrappedPage.trans.localPosition = wrappedPage.trans.localPosition + new Vector3(scrollGroup.width * (float)count, 0f, 0f);
+					wrappedPage.trans.localPosition = wrappedPage.trans.localPosition + new Vector3(scrollGroup.width * count, 0f, 0f);
 					if (scrollGroup.newXCalMethod)
 					{
 						// Shifts the wrapped page's baseline by the same amount, so the absolute
 						// formula keeps it in its new slot.
-						scrollGroup.pages[leftmostPage.index].initPos.x = scrollGroup.pages[leftmostPage.index].initPos.x + scrollGroup.width * (float)count;
+						scrollGroup.pages[leftmostPage.index].initPos.x = scrollGroup.pages[leftmostPage.index].initPos.x + scrollGroup.width * count;
 					}
 					scrollGroup.pageSnake.RemoveAt(0);
 					scrollGroup.pageSnake.Add(wrappedPage);
@@ -292,10 +292,10 @@ public class MultiScrollerMgr : MonoBehaviour, ILevelItem
 				else if (scrollPage.id == scrollGroup.pageSnake[0].id && this.tempPosVec3.x > -this.ScreenWidth / 2f + scrollGroup.width / 2f)
 				{
 					ScrollPage wrappedPage = scrollGroup.pageSnake[count - 1];
-					wrappedPage.trans.localPosition = wrappedPage.trans.localPosition - new Vector3(scrollGroup.width * (float)count, 0f, 0f);
+					wrappedPage.trans.localPosition = wrappedPage.trans.localPosition - new Vector3(scrollGroup.width * count, 0f, 0f);
 					if (scrollGroup.newXCalMethod)
 					{
-						scrollGroup.pages[rightmostPage.index].initPos.x = scrollGroup.pages[rightmostPage.index].initPos.x - scrollGroup.width * (float)count;
+						scrollGroup.pages[rightmostPage.index].initPos.x = scrollGroup.pages[rightmostPage.index].initPos.x - scrollGroup.width * count;
 					}
 					scrollGroup.pageSnake.RemoveAt(count - 1);
 					scrollGroup.pageSnake.Insert(0, wrappedPage);
