@@ -60,8 +60,7 @@ public class MultiScrollerMgr : MonoBehaviour, ILevelItem
 	/// </summary>
 	public void ResetCameraToCurrAnchor()
 	{
-		Vector3 position = base.transform.parent.position;
-		base.transform.parent.position = new Vector3(this.currAnchor.transform.position.x, this.currAnchor.transform.position.y, position.z);
+		base.transform.parent.position = new Vector3(this.currAnchor.transform.position.x, this.currAnchor.transform.position.y, base.transform.parent.position.z);
 		this.LoadAnchor(this.currAnchor);
 	}
 
