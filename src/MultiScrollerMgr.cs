@@ -104,8 +104,7 @@ public class MultiScrollerMgr : MonoBehaviour, ILevelItem
 	/// </summary>
 	public void ResetScrollerPos()
 	{
-		List<ScrollGroup> groups = this.currScroller.groups;
-		foreach (ScrollGroup scrollGroup in groups)
+		foreach (ScrollGroup scrollGroup in this.currScroller.groups)
 		{
 			for (int i = 0; i < scrollGroup.pages.Count; i++)
 			{
@@ -129,10 +128,9 @@ public class MultiScrollerMgr : MonoBehaviour, ILevelItem
 		{
 			return;
 		}
-		List<ScrollGroup> groups = this.currScroller.groups;
 		this.initCameraY = this.camTrans.position.y;
 		this.initCameraX = this.camTrans.position.x;
-		foreach (ScrollGroup scrollGroup in groups)
+		foreach (ScrollGroup scrollGroup in this.currScroller.groups)
 		{
 			foreach (ScrollPage scrollPage in scrollGroup.pages)
 			{
@@ -173,8 +171,7 @@ public class MultiScrollerMgr : MonoBehaviour, ILevelItem
 	public void AssemblePages()
 	{
 		float halfScreenWidth = this.ScreenWidth / 2f;
-		List<ScrollGroup> groups = this.currScroller.groups;
-		foreach (ScrollGroup scrollGroup in groups)
+		foreach (ScrollGroup scrollGroup in this.currScroller.groups)
 		{
 			int childCount = scrollGroup.trans.childCount;
 			for (int i = 0; i < childCount; i++)
@@ -228,8 +225,7 @@ public class MultiScrollerMgr : MonoBehaviour, ILevelItem
 
 	public void SetupScrollerResourceRefer()
 	{
-		SectionResourceRefer[] resourceRefers = base.GetComponentsInChildren<SectionResourceRefer>(true);
-		foreach (SectionResourceRefer sectionResourceRefer in resourceRefers)
+		foreach (SectionResourceRefer sectionResourceRefer in base.GetComponentsInChildren<SectionResourceRefer>(true))
 		{
 			sectionResourceRefer.DoReverseRefer();
 		}
