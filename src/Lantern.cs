@@ -221,7 +221,7 @@ public class Lantern : Attackable, IBlowable, IArearTriggerable, ILevelItem {
 		Vector2 oldPos = myTrans.position;
 		// Knocked 25 to 29 units along dir, since the int Range excludes 30, then returned over
 		// 0.3 s; the lantern reports unavailable until it is back.
-		Vector2 dest = oldPos + dir.normalized * (float)Random.Range(25, 30);
+		Vector2 dest = oldPos + dir.normalized * Random.Range(25, 30);
 		Sequence sequence = DOTween.Sequence();
 		available = false;
 

@@ -31,7 +31,7 @@ public class ObjectPool : SingletonMonoBehaviourClassSimple<ObjectPool> {
 		if (onlyPooled) return null;
 		foreach (GameObject prefab in objectPrefabs) {
 			if (prefab != null && prefab.name == objectType) {
-				GameObject go = (GameObject)Instantiate(prefab);
+				GameObject go = Instantiate(prefab);
 				// Named after its prefab so PoolObject files it under the same type.
 				go.name = objectType;
 				go.SetActive(true);

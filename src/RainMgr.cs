@@ -150,7 +150,7 @@ public class RainMgr : MonoBehaviour {
 	void Update () {
 		timer += PELTARO.SingletonMonoBehaviourClass<TimeMgr>.instance.deltaTime;
 		// With countPerSec 0 the interval is infinite, so no rain spawns.
-		interval = 1.0f/(float)countPerSec;
+		interval = 1.0f/countPerSec;
 		int count = 1;
 
 		if (interval < threshold)
@@ -234,7 +234,7 @@ public class RainMgr : MonoBehaviour {
 
 		if(generateFakeDrop)
 		{
-			float dropInterval = 1.0f/(float)dropPerSec;
+			float dropInterval = 1.0f/dropPerSec;
 			dropTimer += PELTARO.SingletonMonoBehaviourClass<TimeMgr>.instance.deltaTime;
 			float dropcount = 1;
 			
@@ -267,7 +267,7 @@ public class RainMgr : MonoBehaviour {
 
 		if(generateFakeLakeDrop)
 		{
-			float dropInterval = 1.0f/(float)lakeDropPerSec;
+			float dropInterval = 1.0f/lakeDropPerSec;
 			lakeDropTimer += PELTARO.SingletonMonoBehaviourClass<TimeMgr>.instance.deltaTime;
 			float dropcount = 1;
 			
