@@ -197,8 +197,8 @@ public class FireLauncher : MonoBehaviour,ILevelItem {
 
 		if(s > 0) {
 
-			int num = Mathf.FloorToInt(s / fireInterval);
-			for(int i = 0 ; i < num ; i ++) {
+			int burstCount = Mathf.FloorToInt(s / fireInterval);
+			for(int i = 0 ; i < burstCount ; i ++) {
 				// Each burst gets an older age so its projectiles are placed further out, matching
 				// where they would be by now.
 				StartCoroutine(FireCircle(0,circleFireNum,fireSpeed,fireAccel,startDelay + i * fireInterval));
