@@ -82,8 +82,8 @@ public class Stalkr : MonoBehaviour, ILevelItem
                 case STATE_HIDE:
                      Vector2 offset = playerTrans.position - myTrans.position;
                      // Only the horizontal gap counts. Vertical distance is ignored.
-                     float sqrDistance = Mathf.Abs(offset.x);
-                     if (sqrDistance < tirggerThreshold)
+                     float xDistance = Mathf.Abs(offset.x);
+                     if (xDistance < tirggerThreshold)
                      {
                          // Set before starting a tween so the following frames don't start another
                          // one.
@@ -169,8 +169,8 @@ public class Stalkr : MonoBehaviour, ILevelItem
                          rightHead.SetActive(false);
                      }
 
-                     sqrDistance = Mathf.Abs(playerTrans.position.x - myTrans.position.x);
-                     if (sqrDistance >= tirggerThreshold)
+                     xDistance = Mathf.Abs(playerTrans.position.x - myTrans.position.x);
+                     if (xDistance >= tirggerThreshold)
                      {
                          state = STATE_MOVING;
 
