@@ -39,7 +39,7 @@ public class SpiralLeafGenerator : GeneralGenerator, IDoorTriggerable, ILevelIte
     {
         base.Awake();
         // Generation starts in Awake, so leaves spawn from the first unpaused frame; StateWaiting
-        // is never entered by the shown code.
+        // is never entered.
         state = StateGenerating;
     }
 
