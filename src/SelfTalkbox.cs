@@ -114,7 +114,7 @@ public class SelfTalkbox : TalkBox
             {
                 ta.OnComplete(() =>
                 {
-                    text.transform.DOScale((Vector2)(new Vector2(1.2f, 1.2f)), duration);
+                    text.transform.DOScale(new Vector2(1.2f, 1.2f), duration);
                 });
             }
             else

@@ -111,7 +111,7 @@ public class SleepingControlTips : ControlTips ,IInputEventHandler,ILevelItem{
 							// state 3 match no branch and do nothing.
 							InputMgr.Instance.UnRegisterInputEventHandler(this);	
 							//enable player input
-							InputMgr.Instance.EnableInput((IInputEventHandler)GameLogicMgr.Instance.playerController,true);
+							InputMgr.Instance.EnableInput(GameLogicMgr.Instance.playerController,true);
 							((PlayerControllerDemo)GameLogicMgr.Instance.playerController).blockPawnDownSfx = false;
 							GameLogicMgr.Instance.StartPlay();
 							// Stops OnEntertBlock from restarting the sequence if the block is
