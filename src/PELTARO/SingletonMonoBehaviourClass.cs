@@ -6,14 +6,14 @@ namespace PELTARO {
 	/// found. Comparing as UnityEngine.Object makes a destroyed instance count as null.
 	/// </summary>
 	public class SingletonMonoBehaviourClass<T> : MonoBehaviour where T : UnityEngine.Object, new() {
-		private static T s_Instance = (T)(object)null;
+		private static T s_Instance = null;
 
 		public static T instance {
 			get {
-				if ((UnityEngine.Object)s_Instance == (UnityEngine.Object)null) {
+				if ((UnityEngine.Object)s_Instance == null) {
 					s_Instance = (T)FindObjectOfType(typeof(T));
 				}
-				if ((UnityEngine.Object)s_Instance == (UnityEngine.Object)null) {
+				if ((UnityEngine.Object)s_Instance == null) {
 					GameObject go = new GameObject(typeof(T).ToString());
 					s_Instance = go.AddComponent(typeof(T)) as T;
 				}
@@ -24,15 +24,15 @@ namespace PELTARO {
 		}
 
 		public static void Release() {
-			if ((UnityEngine.Object)s_Instance != (UnityEngine.Object)null) {
+			if ((UnityEngine.Object)s_Instance != null) {
 				MonoBehaviour obj = s_Instance as MonoBehaviour;
 				// Destroys the whole GameObject, not only the component.
 				Destroy(obj.gameObject);
-				s_Instance = (T)(object)null;
+				s_Instance = null;
 			}
 		} 
 		protected virtual void OnApplicationQuit(){			
-			s_Instance = (T)(object)null;
+			s_Instance = null;
 		}
 
 
@@ -44,14 +44,14 @@ namespace PELTARO {
 	/// made again on the next access.
 	/// </summary>
 	public class SingletonMonoBehaviourClassSimple<T> : MonoBehaviour where T : UnityEngine.Object, new() {
-		private static T s_Instance = (T)(object)null;
+		private static T s_Instance = null;
 		
 		public static T instance {
 			get {
-				if ((UnityEngine.Object)s_Instance == (UnityEngine.Object)null) {
+				if ((UnityEngine.Object)s_Instance == null) {
 					s_Instance = (T)FindObjectOfType(typeof(T));
 				}
-				if ((UnityEngine.Object)s_Instance == (UnityEngine.Object)null) {
+				if ((UnityEngine.Object)s_Instance == null) {
 					GameObject go = new GameObject(typeof(T).ToString());
 					s_Instance = go.AddComponent(typeof(T)) as T;
 				}
@@ -60,14 +60,14 @@ namespace PELTARO {
 		}
 		
 		public static void Release() {
-			if ((UnityEngine.Object)s_Instance != (UnityEngine.Object)null) {
+			if ((UnityEngine.Object)s_Instance != null) {
 				MonoBehaviour obj = s_Instance as MonoBehaviour;
 				Destroy(obj.gameObject);
-				s_Instance = (T)(object)null;
+				s_Instance = null;
 			}
 		} 
 		protected virtual void OnApplicationQuit(){			
-			s_Instance = (T)(object)null;
+			s_Instance = null;
 		}
 		
 		
