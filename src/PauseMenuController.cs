@@ -35,14 +35,14 @@ public class PauseMenuController : MenuController
 
         foreach (var t in options)
         {
-            t.transform.localScale = (Vector2)new Vector2(.8f, .8f);
+            t.transform.localScale = new Vector2(.8f, .8f);
             t.color = new Color(.9f, .9f, .9f);
         }
         var option = options[optionIndex];
 
         // The selected option is shown at 1.2 scale and white; the others at 0.8 scale and light
         // grey.
-        option.transform.localScale = (Vector2)new Vector2(1.2f, 1.2f);
+        option.transform.localScale = new Vector2(1.2f, 1.2f);
         option.color = Color.white;
     }
 
@@ -71,14 +71,14 @@ public class PauseMenuController : MenuController
             var oldOption = options[optionIndex];
             // SetUpdate(true) runs the tweens on unscaled time, so they still play while the game
             // is paused.
-            oldOption.transform.DOScale((Vector2)new Vector2(.8f, .8f), 0.3f).SetUpdate(true);
+            oldOption.transform.DOScale(new Vector2(.8f, .8f), 0.3f).SetUpdate(true);
             oldOption.DOColor(new Color(.9f, .9f, .9f), 0.3f).SetUpdate(true);
 
             // Moves down and wraps to the first option; with 4 options, index 3 goes to 0.
             optionIndex = (1 + optionIndex) % options.Length;
 
             var option = options[optionIndex];
-            option.transform.DOScale((Vector2)new Vector2(1.2f, 1.2f), 0.3f).SetUpdate(true);
+            option.transform.DOScale(new Vector2(1.2f, 1.2f), 0.3f).SetUpdate(true);
             option.DOColor(Color.white, 0.3f).SetUpdate(true);
 
             SoundMgr.Instance.PlaySfx("UIMove", 0.5f, false, 0, 0);
@@ -86,7 +86,7 @@ public class PauseMenuController : MenuController
         else if (key == KeyCode.W)
         {
             var oldOption = options[optionIndex];
-            oldOption.transform.DOScale((Vector2)new Vector2(.8f, .8f), 0.3f).SetUpdate(true);
+            oldOption.transform.DOScale(new Vector2(.8f, .8f), 0.3f).SetUpdate(true);
             oldOption.DOColor(new Color(.9f, .9f, .9f), 0.3f).SetUpdate(true);
 
             // Moves up and wraps; with 4 options, index 0 becomes -1, then 3 after adding the
@@ -104,7 +104,7 @@ public class PauseMenuController : MenuController
             optionIndex = nextIndex;
 
             var option = options[optionIndex];
-            option.transform.DOScale((Vector2)new Vector2(1.2f, 1.2f), 0.3f).SetUpdate(true);
+            option.transform.DOScale(new Vector2(1.2f, 1.2f), 0.3f).SetUpdate(true);
             option.DOColor(Color.white, 0.3f).SetUpdate(true);
 
             SoundMgr.Instance.PlaySfx("UIMove", 0.5f, false, 0, 0);
