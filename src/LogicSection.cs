@@ -52,7 +52,7 @@ public class LogicSection:MonoBehaviour
 		Component[] coms = GetComponentsInChildren(typeof(LogicEvent), true);
 		foreach(LogicEvent com in coms)
 		{
-			events.Add(com as LogicEvent);
+			events.Add(com);
 		}
 	}
 
@@ -116,7 +116,7 @@ public class LogicSection:MonoBehaviour
 		{
 			if(checkpoint.index == 1)
 			{
-				player.SetRespawnPoint((Vector2)checkpoint.transform.position);
+				player.SetRespawnPoint(checkpoint.transform.position);
 				playerPawnGO.transform.position = checkpoint.transform.position;
 				float cameraZ = cameraPawnGO.transform.position.z;
 				cameraPawnGO.transform.position = new Vector3(checkpoint.transform.position.x,checkpoint.transform.position.y, cameraZ);
