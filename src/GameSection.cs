@@ -212,10 +212,10 @@ public class GameSection : MonoBehaviour
 		{
 			// Input is disabled for the 2-second fade and re-enabled only from the completion
 			// callback.
-			InputMgr.Instance.EnableInput((IInputEventHandler)GameLogicMgr.Instance.playerController, false);
+			InputMgr.Instance.EnableInput(GameLogicMgr.Instance.playerController, false);
 			CameraControllerNew.Instance.FadeOutMask(2f,0, new System.Action( ()=>
 			                                                                 {
-				InputMgr.Instance.EnableInput((IInputEventHandler)GameLogicMgr.Instance.playerController, true);
+				InputMgr.Instance.EnableInput(GameLogicMgr.Instance.playerController, true);
 			}));
 		}
 		// Only these two section names keep the wind ambience; every other section stops it with
