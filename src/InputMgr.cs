@@ -81,7 +81,7 @@ public class InputMgr : MonoBehaviour {
 	public static InputMgr Instance {
 		get {
 			if (_instance == null) {
-				_instance = FindObjectOfType<InputMgr>() as InputMgr;
+				_instance = FindObjectOfType<InputMgr>();
 			}				
 			return _instance;
 		}
