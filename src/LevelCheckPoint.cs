@@ -43,7 +43,7 @@ public class LevelCheckPoint : MonoBehaviour , ILevelItem
                 {
                     // The effect is parented to this checkpoint and placed at the target's local
                     // position, then destroyed after 1 second.
-                    GameObject explosionPsGo = GameObject.Instantiate(explosionPsPrefab) as GameObject;
+                    GameObject explosionPsGo = GameObject.Instantiate(explosionPsPrefab);
                     explosionPsGo.transform.parent = transform;
                     explosionPsGo.transform.localPosition = explosionTargetTrans.localPosition;
                     Destroy(explosionPsGo, 1.0f);
