@@ -18,8 +18,7 @@ public class PlayerDataMgr : MonoBehaviour
 		GameSection gs = logic.currGameSection;
 		// With no current section nothing is written, so the previously saved name stays.
 		if (gs == null) return;
-		string name = gs.name;
-		PlayerPrefs.SetString("currSectionName", name);
+		PlayerPrefs.SetString("currSectionName", gs.name);
 	}
 
 	public string UnPersistSectionData()
