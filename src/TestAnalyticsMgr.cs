@@ -24,7 +24,7 @@ public class TestAnalyticsMgr : MonoBehaviour
             // manager also counts as null and triggers a fresh search. FindObjectOfType only finds
             // active objects in loaded scenes and may return null.
             if (_instance == (UnityEngine.Object)null)
-                _instance = FindObjectOfType<TestAnalyticsMgr>() as TestAnalyticsMgr;
+                _instance = FindObjectOfType<TestAnalyticsMgr>();
             return _instance;
         }
     }
@@ -362,7 +362,7 @@ public class TestAnalyticsMgr : MonoBehaviour
         float timestamp = Time.realtimeSinceStartup - startTime;
         // Positions are rounded to two decimals, e.g. 3.14159 becomes 3.14, which keeps the JSON
         // short.
-        Vector3 posRound = new Vector3((float)Math.Round((double)pos.x, 2), (float)Math.Round((double)pos.y, 2), (float)Math.Round((double)pos.z, 2));
+        Vector3 posRound = new Vector3((float)Math.Round(pos.x, 2), (float)Math.Round(pos.y, 2), (float)Math.Round(pos.z, 2));
         currSectionData.deathDatas.Add(new DeathData(posRound, timestamp));
 
         // A hidden track point is added at the same place and time so the path and the animation
@@ -376,7 +376,7 @@ public class TestAnalyticsMgr : MonoBehaviour
         if (currSectionData == null)
             return;
         float timestamp = Time.realtimeSinceStartup - startTime;
-        Vector3 posRound = new Vector3((float)Math.Round((double)pos.x, 2), (float)Math.Round((double)pos.y, 2), (float)Math.Round((double)pos.z, 2));
+        Vector3 posRound = new Vector3((float)Math.Round(pos.x, 2), (float)Math.Round(pos.y, 2), (float)Math.Round(pos.z, 2));
         currSectionData.trackDatas.Add(new TrackData(posRound, timestamp, show));
     }
 
@@ -385,7 +385,7 @@ public class TestAnalyticsMgr : MonoBehaviour
         if (currSectionData == null)
             return;
         float timestamp = Time.realtimeSinceStartup - startTime;
-        Vector3 posRound = new Vector3((float)Math.Round((double)pos.x, 2), (float)Math.Round((double)pos.y, 2), (float)Math.Round((double)pos.z, 2));
+        Vector3 posRound = new Vector3((float)Math.Round(pos.x, 2), (float)Math.Round(pos.y, 2), (float)Math.Round(pos.z, 2));
         currSectionData.inputDatas.Add(new InputData(posRound, timestamp, type));
 
         TrackPos(pos, false);
@@ -687,7 +687,7 @@ public class TestAnalyticsMgr : MonoBehaviour
 
             for (int i = 0; i < sectionData.deathDatas.Count; i++)
             {
-                GameObject whiteDot = UnityEngine.Object.Instantiate(whiteDotPrefab) as GameObject;
+                GameObject whiteDot = UnityEngine.Object.Instantiate(whiteDotPrefab);
                 // Dot names encode the timestamp rounded to two decimals, e.g. 12.3456 gives
                 // "Sec_death_12.35". The lookups rebuild the same string, so two events within the
                 // same 0.01 s share a name and FindChild returns the first one.
@@ -706,19 +706,19 @@ public class TestAnalyticsMgr : MonoBehaviour
                 // A, D and J have their own prefabs; other keys get the plain dot.
                 if (sectionData.inputDatas[i].type == KeyCode.A.ToString())
                 {
-                    inputDot = UnityEngine.Object.Instantiate(dirLeftDotPrefab) as GameObject;
+                    inputDot = UnityEngine.Object.Instantiate(dirLeftDotPrefab);
                 }
                 else if (sectionData.inputDatas[i].type == KeyCode.D.ToString())
                 {
-                    inputDot = UnityEngine.Object.Instantiate(dirRightDotPrefab) as GameObject;
+                    inputDot = UnityEngine.Object.Instantiate(dirRightDotPrefab);
                 }
                 else if (sectionData.inputDatas[i].type == KeyCode.J.ToString())
                 {
-                    inputDot = UnityEngine.Object.Instantiate(buttonDotPrefab) as GameObject;
+                    inputDot = UnityEngine.Object.Instantiate(buttonDotPrefab);
                 }
                 else
                 {
-                    inputDot = UnityEngine.Object.Instantiate(whiteDotPrefab) as GameObject;
+                    inputDot = UnityEngine.Object.Instantiate(whiteDotPrefab);
                 }
 
                 inputDot.name = sectionData.sectionName + "_input_" + Math.Round(sectionData.inputDatas[i].timestamp, 2);
@@ -733,7 +733,7 @@ public class TestAnalyticsMgr : MonoBehaviour
             // add none triggered track dot
             for (int i = 0; i < sectionData.trackDatas.Count; i++)
             {
-                GameObject blackDot = UnityEngine.Object.Instantiate(whiteDotPrefab as GameObject);
+                GameObject blackDot = UnityEngine.Object.Instantiate(whiteDotPrefab);
                 blackDot.name = sectionData.sectionName + "_track_" + Math.Round(sectionData.trackDatas[i].timestamp, 2);
                 blackDot.transform.parent = levelGo.transform;
                 blackDot.transform.position = sectionData.trackDatas[i].pos;
@@ -905,7 +905,7 @@ public class TestAnalyticsMgr : MonoBehaviour
                         foreach (DeathData deathData in uData.deathDatas)
                         {
 
-                            GameObject iGo = (levelGo.transform.FindChild(uData.sectionName + "_death_" + Math.Round(deathData.timestamp, 2)) as Transform).gameObject;
+                            GameObject iGo = levelGo.transform.FindChild(uData.sectionName + "_death_" + Math.Round(deathData.timestamp, 2)).gameObject;
                             // The window is open at both ends. With a start of 10 and a length of
                             // 5, only timestamps strictly between 10 and 15 show.
                             if (showDeathData && (currSectionStartTime < deathData.timestamp) && (currSectionStartTime + showTimeLength > deathData.timestamp))
@@ -922,7 +922,7 @@ public class TestAnalyticsMgr : MonoBehaviour
                         i = 0;
                         foreach (InputData inputData in uData.inputDatas)
                         {
-                            GameObject iGo = (levelGo.transform.FindChild(uData.sectionName + "_input_" + Math.Round(inputData.timestamp, 2)) as Transform).gameObject;
+                            GameObject iGo = levelGo.transform.FindChild(uData.sectionName + "_input_" + Math.Round(inputData.timestamp, 2)).gameObject;
                             if (showInputData && (currSectionStartTime < inputData.timestamp) && (currSectionStartTime + showTimeLength > inputData.timestamp))
                             {
                                 iGo.SetActive(true);
