@@ -67,7 +67,7 @@ public class TestingDataDownloader : MonoBehaviour
             TestingData testingData = (TestingData)deserialized;
             persistantDatas.Add(testingData);
 
-            GameObject go = GameObject.Instantiate(scrollCellPrefab) as GameObject;
+            GameObject go = GameObject.Instantiate(scrollCellPrefab);
             go.SetActive(true);
             go.transform.SetParent(scrollViewLeftContentTrans);
             ScrollCell cell = go.GetComponent<ScrollCell>();
@@ -133,7 +133,7 @@ public class TestingDataDownloader : MonoBehaviour
                 testingData.tag = pi.Get<string>("Tag");
                 downloadedDatas.Add(testingData);
 
-                GameObject go = GameObject.Instantiate(scrollCellPrefab) as GameObject;
+                GameObject go = GameObject.Instantiate(scrollCellPrefab);
                 go.SetActive(true);
                 go.transform.SetParent(scrollViewRightContentTrans);
                 ScrollCell cell = go.GetComponent<ScrollCell>();
