@@ -858,13 +858,10 @@ public class TestAnalyticsMgr : MonoBehaviour
                                 continue;
                             }
 
-                            GameObject iGo = iTm.gameObject;
-                            Transform thisTm = iGo.transform;
-
                             if ((trackData.timestamp >= animationBeginTime) && (trackData.timestamp <= animationEndTime))
                             {
-                                xCurve.AddKey(trackData.timestamp - animationBeginTime, thisTm.position.x);
-                                yCurve.AddKey(trackData.timestamp - animationBeginTime, thisTm.position.y);
+                                xCurve.AddKey(trackData.timestamp - animationBeginTime, iTm.position.x);
+                                yCurve.AddKey(trackData.timestamp - animationBeginTime, iTm.position.y);
                             }
                         }
                     }
