@@ -1510,12 +1510,12 @@ public class PlayerControllerDemo : StateMachineBehaviour, IHeatable, IInputEven
 			//重力向量运算
             float Gravity = gravity.y * currAttackable.gravityFactor;
 
-			float rMaxHeight = 0;
+			float horizonTime = 0;
 
             float timeAccelerated;
             float timeEndAccelerating = 0;
             float timeLinear = 0;
-            float v1 = 0;
+            float distanceX = 0;
 
 			// Horizontal prediction: the hero accelerates at stand2RunAccel.x until maxRunSpeed,
 			// capped at futureTime. stand2RunAccel.x must be positive and nonzero because it
@@ -1535,18 +1535,18 @@ public class PlayerControllerDemo : StateMachineBehaviour, IHeatable, IInputEven
 			}
 			if (timeAccelerated < futureTime)
 			{
-				v1 = _length(vel.x, accel.x, timeAccelerated);
+				distanceX = _length(vel.x, accel.x, timeAccelerated);
 				timeLinear = futureTime - timeAccelerated;
 			}
 			else
 			{
-				v1 = _length(vel.x, accel.x, futureTime);
+				distanceX = _length(vel.x, accel.x, futureTime);
 			}
-			// In every branch above, timeAccelerated + timeLinear equals futureTime, so rMaxHeight
+			// In every branch above, timeAccelerated + timeLinear equals futureTime, so horizonTime
 			// holds the prediction horizon in seconds.
-			rMaxHeight = timeAccelerated + timeLinear;
+			horizonTime = timeAccelerated + timeLinear;
 			
-			middlePos.x = startPos.x + v1 + timeEndAccelerating;
+			middlePos.x = startPos.x + distanceX + timeEndAccelerating;
 			
 			// Vertical prediction uses gravity scaled by the lantern's gravityFactor. Gravity must
 			// be negative so that -vel.y / Gravity is the time to the apex. If the apex comes
@@ -1555,23 +1555,23 @@ public class PlayerControllerDemo : StateMachineBehaviour, IHeatable, IInputEven
 			// vel.y = 300 and Gravity = -600 the apex is 0.5 s away and h1 = 150 - 75 = 75.
 			if (vel.y > 0)
 			{
-				float timeMaxSpeed = (-vel.y) / Gravity;
-				if (timeMaxSpeed > rMaxHeight)
+				float timeToApex = (-vel.y) / Gravity;
+				if (timeToApex > horizonTime)
 				{
-					timeMaxSpeed = rMaxHeight;
-					float h1 = _length(vel.y, Gravity, timeMaxSpeed);
+					timeToApex = horizonTime;
+					float h1 = _length(vel.y, Gravity, timeToApex);
 					middlePos.y = startPos.y + h1;
 				}
 				else
 				{
-					float h1 = _length(vel.y, Gravity, timeMaxSpeed);
-					float h2 = _length(0, Gravity, rMaxHeight - timeMaxSpeed);
+					float h1 = _length(vel.y, Gravity, timeToApex);
+					float h2 = _length(0, Gravity, horizonTime - timeToApex);
 					middlePos.y = startPos.y + h1 + h2;
 				}
 			}
 			else
 			{
-				middlePos.y = startPos.y + _length(vel.y, Gravity, rMaxHeight);
+				middlePos.y = startPos.y + _length(vel.y, Gravity, horizonTime);
 			}
 			
 			controlPointTrans.position = middlePos;
@@ -1580,9 +1580,9 @@ public class PlayerControllerDemo : StateMachineBehaviour, IHeatable, IInputEven
 			//前方の距離
 			if (direction * relDistance.x < 0)
 			{
-				Vector2 reletivevelocity = currAttackable.transform.position;
-				Vector2 delta = endPos - reletivevelocity;
-				endPos.x = reletivevelocity.x - delta.x;
+				Vector2 currAttackablePos = currAttackable.transform.position;
+				Vector2 delta = endPos - currAttackablePos;
+				endPos.x = currAttackablePos.x - delta.x;
 				
 				relDistance = endPos - middlePos;
 			}
@@ -1612,7 +1612,7 @@ public class PlayerControllerDemo : StateMachineBehaviour, IHeatable, IInputEven
 			// flight time.
 			float timeOfHorizontalBasedOnHeigt = Mathf.Abs(Mathf.Sqrt(deltaH * 2 / ((4.5f - 1.5f) * -Gravity)));
 			//時間水平和高度較大で選択。
-			float timeOfHorHighest = Mathf.Max(timeOfHorizontalHighest, timeOfHorizontalBasedOnHeigt);
+			float flightTime = Mathf.Max(timeOfHorizontalHighest, timeOfHorizontalBasedOnHeigt);
 			float v1y;
 			// When the height time dominates, or the lantern is a LanternKey, v1y is the speed
 			// whose apex lies exactly |dy| higher: sqrt(2·|g|·|dy|). Otherwise v1y reaches height
@@ -1625,9 +1625,9 @@ public class PlayerControllerDemo : StateMachineBehaviour, IHeatable, IInputEven
 			}
 			else
 			{
-				v1y = Mathf.Abs(relDistance.y) / timeOfHorHighest - Gravity * timeOfHorHighest * 0.5f;
+				v1y = Mathf.Abs(relDistance.y) / flightTime - Gravity * flightTime * 0.5f;
 			}
-			float h2y = _length(v1y, Gravity, timeOfHorHighest);
+			float h2y = _length(v1y, Gravity, flightTime);
 			controlPointTrans3.position = new Vector2(middlePos.x + lengthOfAccel + lengthHorizontal, middlePos.y + h2y);
 
 			Vector2 attackAccel = stand2RunAccel;
