@@ -490,9 +490,7 @@ public class PlayerControllerDemo : StateMachineBehaviour, IHeatable, IInputEven
             }
             direction = -1;
 
-			ActionState state = currState;
-
-			if (state == ActionState.run)
+			if (currState == ActionState.run)
 			{
 				if (dirChanged)
 				{
@@ -2191,8 +2189,7 @@ public class PlayerControllerDemo : StateMachineBehaviour, IHeatable, IInputEven
                 {
                     float a = (initSpeed * initSpeed / (2 * (distance + windWidth / 3f)));
                     closingWindAccel = -normal2* a;
-                    float intime = Mathf.Sqrt(2 * (distance + windWidth / 3f) / a) + Mathf.Sqrt(2 * (windWidth / 4f) / a);
-                    intoWindTime = intime;
+                    intoWindTime = Mathf.Sqrt(2 * (distance + windWidth / 3f) / a) + Mathf.Sqrt(2 * (windWidth / 4f) / a);
                 }
                 intoWindTimer = 0;
                 // A push along the wind is added on top, scaled by intoWindAccelFactor.
