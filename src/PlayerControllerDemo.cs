@@ -844,8 +844,7 @@ public class PlayerControllerDemo : StateMachineBehaviour, IHeatable, IInputEven
         }
         AnimatorStateInfo info = animator.GetCurrentAnimatorStateInfo(0);
 
-        bool jump;
-        jump = actionButtonPressed;
+        bool jump = actionButtonPressed;
 		/*--tips-----*/
 		if (hasTips)
 		{
@@ -2003,8 +2002,7 @@ public class PlayerControllerDemo : StateMachineBehaviour, IHeatable, IInputEven
 		{
 
 			RaycastHit2D[] hits = Physics2D.RaycastAll(tempVec2, -Vector2.up);
-			Bounds bounds;
-			bounds = new Bounds();
+			Bounds bounds = new Bounds();
 			bool hasHit = false;
 			for (int i = 0; i < hits.Length; ++i)
 			{
