@@ -69,14 +69,14 @@ public class PlayerCollisionChecker : MonoBehaviour
         {
             Collider2D itemCollider = (Collider2D)item.Key;
 
-            bool b = false;
+            bool stillOverlaps = false;
             for (int i = 0; i != length; i++)
             {
                 if (colliders[i] != itemCollider)
                 {
                     continue;
                 }
-                b = true;
+                stillOverlaps = true;
                 if (itemCollider.isTrigger)
                 {
                     handler._OnTriggerStay(itemCollider);
@@ -87,7 +87,7 @@ public class PlayerCollisionChecker : MonoBehaviour
                 }
             }
 
-            if (!b)
+            if (!stillOverlaps)
             {
                 // A destroyed collider compares equal to null, so it is dropped without an exit
                 // callback.
@@ -224,15 +224,15 @@ public class PlayerCollisionChecker : MonoBehaviour
         // Viewport y grows upward, but GUI y grows downward.
         pos.y = 1f - pos.y;
         // Sizes are scaled against a 1920-pixel width. At 960 pixels wide, this gives 0.5.
-        float x = Screen.width/1920f;
+        float scale = Screen.width/1920f;
         Vector2 point = new Vector2(Screen.width*pos.x, Screen.height*pos.y);
 
         if (shape == Shape.box)
         {
-            Vector2 point1 = new Vector2(point.x - size.x*x/2, point.y + size.y*x/2);
-            Vector2 point2 = new Vector2(point.x + size.x*x/2, point.y + size.y*x/2);
-            Vector2 point3 = new Vector2(point.x + size.x*x/2, point.y - size.y*x/2);
-            Vector2 point4 = new Vector2(point.x - size.x*x/2, point.y - size.y*x/2);
+            Vector2 point1 = new Vector2(point.x - size.x*scale/2, point.y + size.y*scale/2);
+            Vector2 point2 = new Vector2(point.x + size.x*scale/2, point.y + size.y*scale/2);
+            Vector2 point3 = new Vector2(point.x + size.x*scale/2, point.y - size.y*scale/2);
+            Vector2 point4 = new Vector2(point.x - size.x*scale/2, point.y - size.y*scale/2);
 
             Drawing.DrawLine(point1, point2, debugColor, 2, false);
             Drawing.DrawLine(point2, point3, debugColor, 2, false);
@@ -241,7 +241,7 @@ public class PlayerCollisionChecker : MonoBehaviour
         }
         else if (shape == Shape.circle)
         {
-            Drawing.DrawCircle(point, (int) (radius*x), debugColor, 2, 10);
+            Drawing.DrawCircle(point, (int) (radius*scale), debugColor, 2, 10);
         }
     }
 }
