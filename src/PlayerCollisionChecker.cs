@@ -220,7 +220,7 @@ public class PlayerCollisionChecker : MonoBehaviour
 
         Vector2 center = myTrans.position;
         Vector2 pos = center + offset;
-        pos = pos = Camera.main.WorldToViewportPoint(pos);
+        pos = Camera.main.WorldToViewportPoint(pos);
         // Viewport y grows upward, but GUI y grows downward.
         pos.y = 1f - pos.y;
         // Sizes are scaled against a 1920-pixel width. At 960 pixels wide, this gives 0.5.
