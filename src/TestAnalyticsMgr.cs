@@ -20,10 +20,10 @@ public class TestAnalyticsMgr : MonoBehaviour
     {
         get
         {
-            // The cast makes the comparison use Unity's overloaded equality, so a destroyed
-            // manager also counts as null and triggers a fresh search. FindObjectOfType only finds
-            // active objects in loaded scenes and may return null.
-            if (_instance == (UnityEngine.Object)null)
+            // Unity's overloaded equality makes a destroyed manager also count as null, so it
+            // triggers a fresh search. FindObjectOfType only finds active objects in loaded scenes
+            // and may return null.
+            if (_instance == null)
                 _instance = FindObjectOfType<TestAnalyticsMgr>();
             return _instance;
         }
